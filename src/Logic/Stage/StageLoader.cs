@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using FiringRange2.Logic.Stage.LayerSelect;
+using FiringRange2.Logic.Stage.Weapon;
+using Microsoft.Xna.Framework;
+using Quasar.GameUtils.Logic.Mode;
+using Quasar.Global;
+
+namespace FiringRange2.Logic.Stage
+{
+    /// <summary>
+    /// Settings that StageLoader reads when it builds a stage: the player, the weapon list, and
+    /// whether the stage is multiplayer.
+    /// </summary>
+    class StageParameters
+    {
+        private PlayerIndex playerIndex;
+
+        public PlayerIndex PlayerIndex
+        {
+            get { return playerIndex; }
+            set { playerIndex = value; }
+        }
+
+        List<WeaponTypes> weapons = new List<WeaponTypes>();
+        public List<WeaponTypes> Weapons
+        {
+            get { return weapons; }
+        }
+
+        private bool isMultiplayer;
+
+        public bool IsMultiplayer
+        {
+            get { return isMultiplayer; }
+            set { isMultiplayer = value; }
+        }
+    }
+
+    /// <summary>
+    /// Single shared loader. StageParameters must be set before LoadStage is called.
+    /// </summary>
+    class StageLoader : IStageLoader
+    {
+        static StageLoader instance;
+        public static StageLoader Instance { get { return instance; } }
+
+        static StageLoader()
+        {
+            instance = new StageLoader();
+        }
+
+        StageParameters stageParameters;
+        public StageParameters StageParameters
+        {
+            get { return stageParameters; }
+            set { stageParameters = value; }
+        }
+
+        public IStage LoadStage()
+        {
+            // Multiplayer stages use the Arcade play mode and all others use Quickshot. Weapons
+            // are set before the player.
+            Stage stage = new Stage(stageParameters.IsMultiplayer ? Stage.PlayModes.Arcade : Stage.PlayModes.Quickshot);
+
+            stage.SetWeapons(stageParameters.Weapons);
+            stage.SetPlayer(stageParameters.PlayerIndex);
+
+            return stage;
+        }
+    }
+}
