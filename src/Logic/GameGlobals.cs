@@ -4,16 +4,10 @@ using Quasar.Items;
 using Quasar.Screens;
 using Quasar.Global;
 using Microsoft.Xna.Framework.Graphics;
-using FiringRange2.Resources;
 using FiringRange2.Logic.Mode.Arcade;
 using FiringRange2.Logic.Stage;
-using FiringRange2.Logic.Stage.AI;
-using FiringRange2.Save;
-using FiringRange2.Resources.Localized;
 using XBLIGGameUtils;
 using Quasar.Meshes;
-using FiringRange2.Logic.Mode.Multi;
-using FiringRange2.Effects;
 using Quasar;
 using FiringRange2.Scores;
 

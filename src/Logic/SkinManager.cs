@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FiringRange2.Logic.Stage.Weapon;
+using static FiringRange2.Logic.Stage.Weapon;
 using Quasar.ContentPipeline;
 using Quasar.Global;
 using System.Xml.Linq;

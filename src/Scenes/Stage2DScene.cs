@@ -10,7 +10,6 @@ using Quasar.GameUtils.Logic.Mode;
 using Quasar.Scenes;
 
 using FiringRange2.Logic.Stage;
-using FiringRange2.Logic.Terminal;
 
 using FiringRange2.Items;
 using FiringRange2.Items.Game;

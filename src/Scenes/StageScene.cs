@@ -2,7 +2,7 @@ using FiringRange2.Items.Game;
 using FiringRange2.Logic;
 using FiringRange2.Logic.Mode.Arcade;
 using FiringRange2.Logic.Stage;
-using FiringRange2.Logic.Stage.Weapon;
+using static FiringRange2.Logic.Stage.Weapon;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar;

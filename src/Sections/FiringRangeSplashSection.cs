@@ -1,5 +1,4 @@
 using FiringRange2.Logic.Mode.Arcade;
-using FiringRange2.Maps.Firing;
 using FiringRange2.Template;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -32,7 +31,7 @@ using System.Collections.Concurrent;
 using Quasar.Meshes;
 using Quasar.GUI.Forms;
 using Quasar.Scenes.Renderers;
-using Quasar.Global.Layout2D;
+using static Quasar.Global.Layout2D;
 using Quasar.Global;
 using Quasar.GameUtils;
 using Quasar.GameUtils.Game;

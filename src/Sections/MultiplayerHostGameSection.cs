@@ -10,7 +10,7 @@ using Quasar.Language;
 using Quasar.Input;
 using FiringRange2.Template;
 using FiringRange2.Logic.Mode.Arcade;
-using FiringRange2.Logic.Stage.Weapon;
+using static FiringRange2.Logic.Stage.Weapon;
 using FiringRange2.Template.Controls;
 using Quasar.GameUtils.Player;
 using FiringRange2.Logic;

@@ -1,6 +1,6 @@
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Network;
-using Quasar.Global.Layout2D;
+using static Quasar.Global.Layout2D;
 using Quasar.GUI;
 using FiringRange2.Scenes;
 using FiringRange2.Template;

@@ -15,7 +15,6 @@ using Quasar.Shaders;
 using FiringRange2.Template;
 using FiringRange2.Logic.Mode.Arcade;
 using FiringRange2.Template.Controls;
-using FiringRange2.Global;
 using Quasar.GameUtils.Player;
 using Quasar.Meshes.Text;
 using Quasar.GUI.Controls.GroupControls;

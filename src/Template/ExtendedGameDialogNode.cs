@@ -1,4 +1,5 @@
 using System;
+using Quasar;
 using Quasar.GUI.Elements;
 using Quasar.GameUtils.Template;
 using Quasar.GUI;

@@ -1,5 +1,4 @@
 using FiringRange2.Config;
-using FiringRange2.Infrastructure;
 using Quasar;
 using Quasar.Config;
 using Quasar.GameUtils.Config;

@@ -10,7 +10,6 @@ using Quasar.Shaders;
 using Quasar.Meshes.Generic;
 using Quasar.Textures;
 
-using FiringRange2.Logic.Terminal;
 using FiringRange2.Logic.Stage;
 
 namespace FiringRange2.Items.Game

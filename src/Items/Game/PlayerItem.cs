@@ -14,7 +14,7 @@ using Quasar.Meshes;
 using Quasar.Shaders;
 using Quasar.Textures;
 using Quasar.GameUtils.Logic.Mode;
-using FiringRange2.Logic.SkinManager;
+using static FiringRange2.Logic.SkinManager;
 using FiringRange2.Logic.Mode.Arcade;
 using Quasar.Audios.Speech;
 using Quasar.Global;

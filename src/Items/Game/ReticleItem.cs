@@ -6,7 +6,7 @@ using Quasar.Meshes;
 using Quasar.Global;
 using Quasar.Models;
 using FiringRange2.Logic.Stage;
-using FiringRange2.Logic.Stage.Weapon;
+using static FiringRange2.Logic.Stage.Weapon;
 
 namespace FiringRange2.Items.Game
 {

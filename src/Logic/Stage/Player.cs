@@ -2,15 +2,13 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Quasar.Input;
-using Quasar.Input.Gamepad;
+using static Quasar.Input.Gamepad;
 using FiringRange2.Logic.Mode.Arcade;
 using Quasar.Input.Keyboard;
-using FiringRange2.Content.Objects.Player;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Meshes;
 using Microsoft.Xna.Framework.Input;
 using Quasar.Global;
-using FiringRange2.Template.Controls.Choice;
 
 namespace FiringRange2.Logic.Stage {
   /// <summary>

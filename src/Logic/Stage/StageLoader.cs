@@ -1,6 +1,5 @@
 using System.Collections.Generic;
-using FiringRange2.Logic.Stage.LayerSelect;
-using FiringRange2.Logic.Stage.Weapon;
+using static FiringRange2.Logic.Stage.Weapon;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.Global;

@@ -1,5 +1,5 @@
 using Quasar.GUI.Template.Styler;
-using Quasar.Global.Layout2D;
+using static Quasar.Global.Layout2D;
 using Quasar.Meshes.Text;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Template;

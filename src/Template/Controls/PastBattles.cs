@@ -4,7 +4,7 @@ using System.Linq;
 using Quasar.GUI;
 using Quasar.GUI.Controls.GroupControls;
 using Quasar.Meshes.Text;
-using Quasar.Global.Layout2D;
+using static Quasar.Global.Layout2D;
 using Quasar.GameUtils.Template;
 using Quasar.Meshes;
 using Microsoft.Xna.Framework;
@@ -14,7 +14,7 @@ using FiringRange2.Logic.Mode.Arcade;
 using Quasar.Global;
 using Quasar.Input;
 using FiringRange2.Logic.Stage;
-using Quasar.Input.Gamepad;
+using static Quasar.Input.Gamepad;
 
 namespace FiringRange2.Template.Controls {
   /// <summary>

@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using FiringRange2.Logic;
-using FiringRange2.Logic.Mode.Arcade.PastBattles;
-using FiringRange2.Logic.Weapons;
+using static FiringRange2.Logic.Mode.Arcade.PastBattles;
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Elements.Cameras;
 using Quasar.Global;
-using Quasar.Global.Layout2D;
+using static Quasar.Global.Layout2D;
 using Quasar.GUI.Controls.GroupControls;
 using Quasar.GUI.Forms;
 using Quasar.GUI.Template;

@@ -1,6 +1,6 @@
 using System;
 using Quasar.GUI;
-using Quasar.Global.Layout2D;
+using static Quasar.Global.Layout2D;
 using FiringRange2.Logic.Mode.Arcade.Multiplayer;
 using Quasar;
 using Quasar.Language;

@@ -12,7 +12,7 @@ using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Template;
 using Quasar.Language;
 using FiringRange2.Logic.Mode.Arcade;
-using FiringRange2.Logic.Stage.Weapon;
+using static FiringRange2.Logic.Stage.Weapon;
 using Quasar.GUI;
 using Quasar.Global;
 using Quasar.Graphics;

@@ -17,7 +17,7 @@ using System.Linq;
 using System.Text;
 using System;
 using FiringRange2.Logic;
-using FiringRange2.Logic.Mode.Arcade.UnlockData;
+using static FiringRange2.Logic.Mode.Arcade.UnlockData;
 using FiringRange2.Scenes;
 
 namespace FiringRange2.Template.Controls

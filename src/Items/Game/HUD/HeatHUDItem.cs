@@ -1,6 +1,7 @@
 using FiringRange2.Logic.Stage;
 using FiringRange2.Template;
 using Microsoft.Xna.Framework;
+using Quasar;
 using Quasar.Elements.Cameras;
 using Quasar.Global;
 using Quasar.Language;

@@ -13,8 +13,6 @@ using Quasar.Meshes.Text;
 
 using Quasar.GameUtils.Game;
 
-using FiringRange2.Savegame;
-using FiringRange2.Sound;
 using Quasar.GameUtils.Network;
 using FiringRange2.Logic.Mode.Arcade;
 

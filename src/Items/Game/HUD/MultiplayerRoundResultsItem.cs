@@ -1,6 +1,7 @@
 using FiringRange2.Logic.Mode.Arcade;
 using FiringRange2.Logic.Stage;
 using Microsoft.Xna.Framework;
+using Quasar;
 using Quasar.Audios;
 using Quasar.Elements.Cameras;
 using Quasar.GameUtils.Logic.Mode;

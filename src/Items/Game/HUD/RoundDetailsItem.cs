@@ -6,7 +6,7 @@ using FiringRange2.Logic.Mode.Arcade;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using Quasar.Global.Layout2D;
+using static Quasar.Global.Layout2D;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.GameUtils.Meshes;

@@ -5,6 +5,8 @@ using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
+using Quasar;
+
 using Quasar.Audios;
 using Quasar.GameUtils.Meshes;
 using Quasar.Meshes.Text;
@@ -12,13 +14,11 @@ using Quasar.GameUtils.Template;
 using Quasar.Global;
 using Quasar.GameUtils.Meshes.Element3D;
 using Quasar.GameUtils.Logic.Mode;
-using FiringRange2.Logic.Game;
-using FiringRange2.Logic.Scoring;
 using Quasar.Language;
 using Quasar.Input;
 using FiringRange2.Logic.Mode.Arcade;
 using FiringRange2.Logic.Stage;
-using Quasar.Global.Layout2D;
+using static Quasar.Global.Layout2D;
 using Quasar.Elements.Cameras;
 
 namespace FiringRange2.Items.Game.HUD

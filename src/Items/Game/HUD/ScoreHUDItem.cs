@@ -3,6 +3,7 @@ using FiringRange2.Logic.Stage;
 using FiringRange2.Scores;
 using FiringRange2.Template;
 using Microsoft.Xna.Framework;
+using Quasar;
 using Quasar.Elements.Cameras;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Scores;

@@ -6,25 +6,19 @@ using Quasar.Cameras;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
 using Microsoft.Xna.Framework.Input;
-using FiringRange2.Logic.Stage.AI;
 using FiringRange2.Items.Game;
 using Quasar;
 using Quasar.Items;
-using FiringRange2.Screens.Game;
 using XBLIGGameUtils;
-using FiringRange2.Screens.Main;
-using FiringRange2.Resources.Localized;
 using Quasar.GameUtils.Awards;
 using Quasar.GameUtils.Stats;
 using Quasar.Input;
-using FiringRange2.Screens.Unlock;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Collisions;
 using FiringRange2.Scores;
 using Quasar.GameUtils.Scores;
 using Quasar.GameUtils.Logic;
 using Quasar.Particles;
-using FiringRange2.Sounds;
 
 namespace FiringRange2.Logic.Mode.Arcade
 {

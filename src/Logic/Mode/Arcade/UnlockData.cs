@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using FiringRange2.Logic.Stage.Weapon;
+using static FiringRange2.Logic.Stage.Weapon;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Storage;
 using Quasar;

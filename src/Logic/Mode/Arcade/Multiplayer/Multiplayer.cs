@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FiringRange2.Logic.Stage;
-using FiringRange2.Logic.Stage.Weapon;
+using static FiringRange2.Logic.Stage.Weapon;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Menu.Message;

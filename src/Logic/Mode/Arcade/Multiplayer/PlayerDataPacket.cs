@@ -1,5 +1,4 @@
 using FiringRange2.Logic.Mode.Arcade.Multiplayer;
-using FiringRange2.Logic.Terminal;
 
 using Quasar.GameUtils.Network;
 
