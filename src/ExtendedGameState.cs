@@ -1,6 +1,5 @@
 using FiringRange2.Scenes;
 using Quasar;
-using Quasar.GameUtils.Achievements;
 using Quasar.GameUtils.Game;
 
 namespace FiringRange2

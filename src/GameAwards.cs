@@ -1,5 +1,3 @@
-using Quasar.GameUtils.Achievements;
-
 namespace FiringRange2
 {
     /// <summary>

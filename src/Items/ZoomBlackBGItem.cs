@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 
 using Quasar;
-using Quasar.Config;
 
 using Quasar.Elements.Cameras;
 

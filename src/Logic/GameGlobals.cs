@@ -1,12 +1,10 @@
 using FiringRange2.Items.Game;
 using Microsoft.Xna.Framework;
 using Quasar.Items;
-using Quasar.Screens;
 using Quasar.Global;
 using Microsoft.Xna.Framework.Graphics;
 using FiringRange2.Logic.Mode.Arcade;
 using FiringRange2.Logic.Stage;
-using XBLIGGameUtils;
 using Quasar.Meshes;
 using Quasar;
 using FiringRange2.Scores;

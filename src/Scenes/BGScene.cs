@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Scenes;
-using Quasar.Logic.Cameras;
 using Quasar.Global;
 using Quasar.Elements.Cameras;
 using Quasar.Meshes;

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Quasar.Meshes;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar;
-using Quasar.GameUtils.Mode.Arcade;
 using Quasar.Input;
 using Quasar.Elements.Cameras;
 

@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
 using Quasar.Elements;
-using Quasar.Elements.Controllers;
-using Quasar.Elements.Controllers.Input;
 using Quasar.Global;
 using Quasar.GameUtils.Logic;
 using Quasar.GameUtils.Logic.Mode;

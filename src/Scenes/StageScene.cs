@@ -263,7 +263,7 @@ namespace FiringRange2.Scenes
             if ( bullseye )
             {
                 bullseyeAudio.Start();
-                if ( stage.TargetManager.HeatLevel >= TargetManager.HeatLevels.Level3 )
+                if ( stage.TargetManager.HeatLevel >= 3 )
                 {
                     // From heat level 3 upward, a cheer plays on every even bullseye count instead
                     // of on every bullseye.

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Quasar.Awards;
 using Quasar.GameUtils.Awards;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.OtherGames;
@@ -18,6 +17,11 @@ namespace FiringRange2.Sections
 {
     class ExtrasSection : GUISection
     {
+        /// <summary>
+        /// Extras screen id.
+        /// </summary>
+        public const int StateID = ExtendedGameState.Extras;
+
         public ExtrasSection()
             : base(13, new Quasar.GUI.Layout("", LanguageManager.Texts["EXTRAS_TITLE"], ExtendedGameTemplate.Template))
         {

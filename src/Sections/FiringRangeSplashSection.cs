@@ -6,32 +6,18 @@ using Quasar;
 using Quasar.Elements.Cameras;
 using Quasar.GUI.Controls;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.GUI.Controls.InteractiveControls;
-using Quasar.GUI.Controls.ScrollbarControls;
-using Quasar.GUI.Template.Forms;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Network;
-using Quasar.GameUtils.Network.PacketReader;
 using Quasar.GameUtils.Sections;
-using Quasar.GameUtils.Template.Forms;
-using Quasar.GameUtils.Template.Logics;
 using Quasar.Input;
 using Quasar.Particles;
-using Quasar.Shadows;
 using Quasar.Scenes;
 using Quasar.GameUtils.Template.Controls;
-using Quasar.Templates;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Models;
-using Quasar.Templates.Forms;
 using Quasar.GUI.Template;
-using Quasar.Scenes.Scenes3D;
 using Quasar.GameUtils.Template;
 using System.Collections.Concurrent;
 using Quasar.Meshes;
-using Quasar.GUI.Forms;
-using Quasar.Scenes.Renderers;
-using static Quasar.Global.Layout2D;
 using Quasar.Global;
 using Quasar.GameUtils;
 using Quasar.GameUtils.Game;
@@ -47,6 +33,11 @@ namespace FiringRange2.Sections
     /// </summary>
     class FiringRangeSplashSection : GUISection
     {
+        /// <summary>
+        /// Title screen id; the main menu goes back to it on cancel.
+        /// </summary>
+        public const int StateID = 3;
+
 
 
         private PressAToStart pressAToStart;
@@ -55,7 +46,7 @@ namespace FiringRange2.Sections
         /// Initializes a new instance of the <see cref="FiringRangeSplashSection"/> class.
         ///  </summary>
         public FiringRangeSplashSection():
-            base(UpdatePriority.TEXT, new GUI.Layout("", "", ExtendedGameTemplate.Template))
+            base(StateID, new Quasar.GUI.Layout("", "", ExtendedGameTemplate.Template))
         {
             // Clears game and input state first so nothing from an earlier session remains tied to
             // a player index before a new one is chosen.

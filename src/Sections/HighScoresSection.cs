@@ -18,6 +18,11 @@ namespace FiringRange2.Sections
     /// </summary>
     class HighScoresSection : GUISection
     {
+        /// <summary>
+        /// High scores screen id.
+        /// </summary>
+        public const int StateID = ExtendedGameState.HighScores;
+
         ProHighscores<GameHighscore> highScores;
 
         public HighScoresSection() : base(Sections.HighScores, new Layout("", LanguageManager.Texts["HIGH_SCORES_CAPS"], ExtendedGameTemplate.Template))

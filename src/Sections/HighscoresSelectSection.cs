@@ -11,7 +11,6 @@ using Quasar.Input;
 using Quasar.Language;
 
 using Quasar.GameUtils.Sections;
-using Quasar.GameUtils.DLC;
 
 using FiringRange2.Logic.Mode.Arcade;
 using FiringRange2.Scores;

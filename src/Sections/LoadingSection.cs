@@ -8,11 +8,9 @@ using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.Template;
 using Quasar.GameUtils.Template.Controls;
-using Quasar.GameUtils.Template.Items;
 using Quasar.Global;
 using Quasar.GUI;
 using Quasar.Input;
-using Quasar.Items.Audio;
 using Quasar.Language;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
@@ -27,6 +25,11 @@ namespace FiringRange2.Sections
     /// </summary>
     class LoadingSection : GUISection
     {
+        /// <summary>
+        /// Loading screen id.
+        /// </summary>
+        public const int StateID = ExtendedGameState.Loading;
+
         private StageLoader loader;
 
         private Scene loadingScene;

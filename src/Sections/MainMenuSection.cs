@@ -9,13 +9,17 @@ using Quasar.GameUtils.Game;
 using Microsoft.Xna.Framework;
 using Quasar;
 using FiringRange2.Template;
-using Quasar.Settings;
 using Quasar.GameUtils.Sections;
 
 namespace FiringRange2.Sections
 {
 	class MainMenuSection : GUISection
 	{
+		/// <summary>
+		/// Main menu id.
+		/// </summary>
+		public const int StateID = 0;
+
 		private const string UnlockButton = "MainMenuGroup/Unlock";
 		/// <summary>
 		/// Starts true so CheckPurchaseButton does nothing unless the constructor actually added

@@ -1,6 +1,5 @@
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Network;
-using static Quasar.Global.Layout2D;
 using Quasar.GUI;
 using FiringRange2.Scenes;
 using FiringRange2.Template;
@@ -11,7 +10,6 @@ using FiringRange2.Template.Controls;
 using Quasar.Language;
 using Quasar.Meshes.Text;
 using Quasar.GameUtils.Template;
-using Quasar.GUI.Template.Styler;
 using Quasar.Global;
 using Quasar.GameUtils.Tasks;
 using FiringRange2.Logic.Mode.Arcade;

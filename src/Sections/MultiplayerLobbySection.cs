@@ -1,6 +1,5 @@
 using System;
 using Quasar.Global;
-using Quasar.Graphics;
 using FiringRange2.Template.Controls;
 using Quasar.Language;
 using Microsoft.Xna.Framework.Input;
@@ -14,13 +13,11 @@ using Quasar.GameUtils.Logic.Mode;
 using Quasar.Shaders;
 using FiringRange2.Logic.Stage;
 using FiringRange2.Template;
-using Quasar.Input.Glyphs;
 using FiringRange2.Logic.Mode.Arcade;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Player;
 using Quasar.GUI.Controls.GroupControls;
 using Quasar.GameUtils.Network;
-using Quasar.GameUtils.GUI;
 
 namespace FiringRange2.Sections
 {
@@ -113,7 +110,7 @@ namespace FiringRange2.Sections
         public override void MainLoop()
         {
             // Presence is set on every frame while this section runs.
-            Player.SetPresence(GamerPresenceMode.Customize);
+            Quasar.GameUtils.Player.Player.SetPresence(GamerPresenceMode.Customize);
             base.MainLoop();
         }
     }

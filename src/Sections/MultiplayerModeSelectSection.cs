@@ -10,7 +10,6 @@ using Quasar.Input;
 using Quasar.Language;
 using Microsoft.Xna.Framework;
 using Quasar.Global;
-using Quasar.Graphics;
 using Quasar.Shaders;
 using FiringRange2.Template;
 using FiringRange2.Logic.Mode.Arcade;
@@ -19,7 +18,6 @@ using Quasar.GameUtils.Player;
 using Quasar.Meshes.Text;
 using Quasar.GUI.Controls.GroupControls;
 using Microsoft.Xna.Framework.GamerServices;
-using Quasar.GameUtils.GUI;
 
 namespace FiringRange2.Sections
 {

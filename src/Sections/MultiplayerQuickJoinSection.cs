@@ -78,7 +78,7 @@ namespace FiringRange2.Sections
         /// </summary>
         public override void MainLoop()
         {
-            Player.SetPresence(GamerPresenceMode.AtMenu);
+            Quasar.GameUtils.Player.Player.SetPresence(GamerPresenceMode.AtMenu);
 
             base.MainLoop();
         }

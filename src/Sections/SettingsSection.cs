@@ -22,6 +22,11 @@ namespace FiringRange2.Sections
     /// </summary>
     class SettingsSection: GUISection
     {
+        /// <summary>
+        /// Settings screen id.
+        /// </summary>
+        public const int StateID = ExtendedGameState.Settings;
+
         Selector audioSelector;
         Selector musicSelector;
         Selector vibrationSelector;

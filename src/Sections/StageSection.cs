@@ -13,37 +13,24 @@ using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.Global;
 using Quasar.GameUtils.Config;
-using Quasar.GameUtils.Content;
 using Quasar.GameUtils.Game;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.GameUtils.Input;
 using Quasar.GameUtils.Logic;
 using Quasar.GameUtils.Logic.Mode;
-using Quasar.GameUtils.Logic.Results;
-using Quasar.GameUtils.Logic.Weapons;
 using Quasar.GameUtils.Player;
-using Quasar.GameUtils.Render;
 using Quasar.Language;
 using Quasar.Input;
 using Quasar.GameUtils.Sections;
-using Quasar.GUI.Helpers;
 using Quasar.GUI.Template;
-using Quasar.Quests;
 using Quasar.Render;
 using Quasar.Render.Sorters;
 using Quasar.GameUtils.Storage;
 using static Quasar.Global.Timer;
-using Quasar.GUI.Template.Styler;
 using Quasar.Meshes;
-using static Quasar.Global.Layout2D;
 using Quasar.GameUtils.Network;
-using Quasar.GameUtils.Viewports;
 using Quasar;
 using Quasar.Meshes.Text;
 using Quasar.GameUtils.Scores;
-using Quasar.GameUtils.Policy;
-using Quasar.GUI.Controls.InputField;
-using Quasar.GUI.Controls.InputField.Keyboard;
 
 namespace FiringRange2.Sections
 {
@@ -51,7 +38,7 @@ namespace FiringRange2.Sections
     /// Section that runs a stage: owns the stage, its 3D, 2D, HUD and pause scenes, and the blur
     /// and depth-of-field chain, and routes pause, retry, exit and trial prompts.
     /// </summary>
-    class StageSection : GameSection
+    class StageSection : GameSection, IStageSection
     {
         private StageScene stageScene;
         private Stage2DScene stage2DScene;

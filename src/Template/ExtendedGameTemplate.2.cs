@@ -142,7 +142,7 @@ namespace FiringRange2.Template
                     case "Selector":
                         return new MenuSelectorItem((Selector)control);
                     case "Button":
-                        return new FiringRange2.Template.Controls.MenuButtonItem((Button)control);
+                        return new FiringRange2.Template.MenuButtonItem((Button)control);
                 }
             }
 

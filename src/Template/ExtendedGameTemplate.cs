@@ -1,6 +1,5 @@
 using FiringRange2.Config;
 using Quasar;
-using Quasar.Config;
 using Quasar.GameUtils.Config;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Template;

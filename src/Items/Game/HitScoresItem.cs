@@ -3,7 +3,6 @@ using System.Linq;
 using FiringRange2.Logic.Stage;
 using Quasar;
 using Quasar.Global;
-using Quasar.Graphics;
 using Quasar.Meshes.Text;
 using Quasar.Shaders;
 using Microsoft.Xna.Framework;

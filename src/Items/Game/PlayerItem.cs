@@ -8,15 +8,12 @@ using FiringRange2.Logic.Stage;
 using Quasar.Particles;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using Quasar.Graphs;
-using Quasar.Helpers;
 using Quasar.Meshes;
 using Quasar.Shaders;
 using Quasar.Textures;
 using Quasar.GameUtils.Logic.Mode;
 using static FiringRange2.Logic.SkinManager;
 using FiringRange2.Logic.Mode.Arcade;
-using Quasar.Audios.Speech;
 using Quasar.Global;
 using XnaAudio = Microsoft.Xna.Framework.Audio;
 using QuasarElements = Quasar.Elements;
@@ -273,7 +270,7 @@ namespace FiringRange2.Items.Game
             // Weapon transform state
             WeaponTransformState state = WeaponTransformState.Standard;
 
-            if (player.State == Player.PlayerState.Shooting)
+            if (player.State == Player.PlayerState.Ready)
             {
                 if (player.CurrentWeapon.State == Weapon.WeaponState.Reloading)
                 {

@@ -4,7 +4,6 @@ using Quasar.Textures;
 using Quasar.GameUtils.Game;
 using Quasar.Meshes;
 using Quasar.Global;
-using Quasar.Models;
 using FiringRange2.Logic.Stage;
 using static FiringRange2.Logic.Stage.Weapon;
 

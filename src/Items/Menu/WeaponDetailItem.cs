@@ -2,7 +2,6 @@ using Quasar;
 using Quasar.Global;
 using Quasar.Meshes;
 using Quasar.Shaders;
-using Quasar.Meshes.Logic;
 using Microsoft.Xna.Framework;
 using Quasar.Textures;
 using Quasar.Input;

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Logic;
 using Quasar.Global;
-using Quasar.Meshes.SpecialPurposeMeshes;
 using System;
 
 namespace FiringRange2.Logic.Stage

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Quasar.Input;
 using static Quasar.Input.Gamepad;
 using FiringRange2.Logic.Mode.Arcade;
-using Quasar.Input.Keyboard;
 using Microsoft.Xna.Framework.Graphics;
 using Quasar.Meshes;
 using Microsoft.Xna.Framework.Input;
@@ -262,7 +261,7 @@ namespace FiringRange2.Logic.Stage {
         }
 
         // weapon switch handling
-        if (primaryWeapon.WeaponType != Weapon.WeaponTypes.Unset) {
+        if (primaryWeapon.WeaponType != Weapon.WeaponTypes.Pistol) {
           if (inputGroup.ButtonY() && currentWeapon.State != Weapon.WeaponState.Shooting) {
             SwitchWeapons();
           }
@@ -364,7 +363,7 @@ namespace FiringRange2.Logic.Stage {
           stage.ShotMissed();
         }
       } else {
-        if (currentWeapon.State == Weapon.WeaponState.Empty) {
+        if (currentWeapon.RemainingBullets == 0) {
           if (OnWeaponEmptyClick != null) {
             OnWeaponEmptyClick(currentWeapon);
           }

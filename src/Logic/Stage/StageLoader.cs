@@ -3,6 +3,8 @@ using static FiringRange2.Logic.Stage.Weapon;
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.Global;
+using Quasar.GameUtils.Sections;
+using FiringRange2.Sections;
 
 namespace FiringRange2.Logic.Stage
 {
@@ -57,14 +59,22 @@ namespace FiringRange2.Logic.Stage
 
         public IStage LoadStage()
         {
-            // Multiplayer stages use the Arcade play mode and all others use Quickshot. Weapons
+            // Multiplayer stages use the Multiplayer play mode and all others use Standard. Weapons
             // are set before the player.
-            Stage stage = new Stage(stageParameters.IsMultiplayer ? Stage.PlayModes.Arcade : Stage.PlayModes.Quickshot);
+            Stage stage = new Stage(stageParameters.IsMultiplayer ? Stage.PlayModes.Multiplayer : Stage.PlayModes.Standard);
 
             stage.SetWeapons(stageParameters.Weapons);
             stage.SetPlayer(stageParameters.PlayerIndex);
 
             return stage;
+        }
+
+        /// <summary>
+        /// The section that shows a loaded stage.
+        /// </summary>
+        public GameSection CreateSection(IStage stage)
+        {
+            return new StageSection((Stage)stage);
         }
     }
 }

@@ -639,6 +639,7 @@ namespace FiringRange2.Logic.Stage
 			// The combo equals 1 + effective level, plus 1 for a bullseye; at level 3 a bullseye
 			// gives ×5.
 			comboCount = 1 + EffectiveHeatLevel + (isBullsEye ? 1 : 0);
+			maxCombo = Math.Max(maxCombo, comboCount);
 
 			if (!stage.IsMultiplayer)
 			{

@@ -38,7 +38,7 @@ namespace FiringRange2.Template.Controls
 
         Quasar.RenderItem foundGamesItem;
 
-        List<FoundGameDetailsItem> foundGames = new List<FoundGameDetailsItem>(Game.NetworkGameManager.MAX_LOBBIES);
+        List<FoundGameDetailsItem> foundGames = new List<FoundGameDetailsItem>(FindGames.MAX_LOBBIES);
 
         public FindGamesItem(FindGames findGames)
         {
@@ -47,10 +47,10 @@ namespace FiringRange2.Template.Controls
             var layout = new Quasar.Global.Layout2D.LayoutData(new Vector2(-Camera2D.PseudoBackBufferWidth * 0.25f + GameTemplate.Instance.GetButtonSize(null).X * 0.125f, -Camera2D.PseudoBackBufferWidth * 0.025f), new Vector2(GameTemplate.Instance.GetButtonSize(null).X * 1.25f, Camera2D.PseudoBackBufferHeight * 0.45f - 10f));
             Quasar.Global.Layout2D.InsideHorizontalBorderLayout(layout, 16f, out layout);
             foundGamesItem = new RenderItem();
-            for (int j = 0; j < Game.NetworkGameManager.MAX_LOBBIES; j++)
+            for (int j = 0; j < FindGames.MAX_LOBBIES; j++)
             {
                 Quasar.Global.Layout2D.LayoutData layout2;
-                Quasar.Global.Layout2D.GridLayout(layout, 1, Game.NetworkGameManager.MAX_LOBBIES, 0f, j, out layout2);
+                Quasar.Global.Layout2D.GridLayout(layout, 1, FindGames.MAX_LOBBIES, 0f, j, out layout2);
                 FoundGameDetailsItem game = new FoundGameDetailsItem(layout2);
                 foundGames.Add(game);
                 foundGamesItem.addChild(game);
@@ -59,7 +59,7 @@ namespace FiringRange2.Template.Controls
             foundGamesItem.Visible = false;
             base.addChild(foundGamesItem);
 
-            statusText = new TextMesh(GameTemplate.TitleFont, new TextDrawProperties(HorizontalAlignment.Center), Game.NetworkGameManager.MAX_LOBBIES * 8, false);
+            statusText = new TextMesh(GameTemplate.TitleFont, new TextDrawProperties(HorizontalAlignment.Center), FindGames.MAX_LOBBIES * 8, false);
             statusItem = new RenderItem(statusText);
             statusText.Diffuse = GameTemplate.TitleColor;
             base.addChild(statusItem);

@@ -71,6 +71,6 @@ namespace FiringRange2.Template.Controls
         public int RankPoints { get { return persistentData.PastBattles.RankPoints; } }
         public int MPVictories { get { return persistentData.PastBattles.TotalVictories; } }
         public int MPDefeats { get { return persistentData.PastBattles.TotalDefeats; } }
-        public int MPDraws { get { return persistentData.PastBattles.TotalDefeats; } }
+        public int MPDraws { get { return persistentData.PastBattles.TotalDraws; } }
     }
 }

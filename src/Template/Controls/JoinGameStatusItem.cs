@@ -1,4 +1,3 @@
-using Quasar.GUI.Template.Styler;
 using static Quasar.Global.Layout2D;
 using Quasar.Meshes.Text;
 using Microsoft.Xna.Framework;

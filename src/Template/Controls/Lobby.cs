@@ -1,6 +1,5 @@
 using System;
 using Quasar.GUI.Controls;
-using Quasar.Elements.People;
 using Quasar.GameUtils.Network;
 using Quasar.Elements.Cameras;
 using Microsoft.Xna.Framework.GamerServices;

@@ -4,7 +4,6 @@ using System.Linq;
 using Quasar.GUI;
 using Quasar.GUI.Controls.GroupControls;
 using Quasar.Meshes.Text;
-using static Quasar.Global.Layout2D;
 using Quasar.GameUtils.Template;
 using Quasar.Meshes;
 using Microsoft.Xna.Framework;
@@ -14,7 +13,6 @@ using FiringRange2.Logic.Mode.Arcade;
 using Quasar.Global;
 using Quasar.Input;
 using FiringRange2.Logic.Stage;
-using static Quasar.Input.Gamepad;
 
 namespace FiringRange2.Template.Controls {
   /// <summary>

@@ -7,14 +7,11 @@ using Quasar.Elements.Cameras;
 using Quasar.Global;
 using static Quasar.Global.Layout2D;
 using Quasar.GUI.Controls.GroupControls;
-using Quasar.GUI.Forms;
 using Quasar.GUI.Template;
-using Quasar.GUI.Template.Forms;
 using Quasar.GameUtils;
 using Quasar.GameUtils.Logic;
 using Quasar.GameUtils.Network;
 using Quasar.GameUtils.Template;
-using Quasar.GameUtils.Template.Forms;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.Textures;
@@ -43,7 +40,7 @@ namespace FiringRange2.Template.Controls
 
             LayoutData layoutData = new LayoutData(
                                         new Vector2(0, 0),
-                                        new Vector2(((GUI.Template.Template)GameUtils.Template.GameTemplate.Instance).GetButtonSize(null).X * 2.25f,
+                                        new Vector2(((Quasar.GUI.Template.Template)Quasar.GameUtils.Template.GameTemplate.Instance).GetButtonSize(null).X * 2.25f,
                                                     Camera2D.PseudoBackBufferHeight * 0.5f - 10));
             Layout2D.InsideHorizontalBorderLayout(layoutData, 16, out layoutData);
 
@@ -68,7 +65,7 @@ namespace FiringRange2.Template.Controls
 
         private void challengeList_OnMove(PastBattles obj)
         {
-            GameUtils.Template.GameTemplate.MoveAudio.Start();
+            Quasar.GameUtils.Template.GameTemplate.MoveAudio.Start();
             UpdateData();
         }
 

@@ -15,7 +15,6 @@ using FiringRange2.Logic.Mode.Arcade;
 using static FiringRange2.Logic.Stage.Weapon;
 using Quasar.GUI;
 using Quasar.Global;
-using Quasar.Graphics;
 using Quasar.Audios;
 using Microsoft.Xna.Framework.Audio;
 using Quasar.GameUtils.Logic.Mode;

@@ -8,44 +8,48 @@ namespace Quasar.GameUtils.Config
 {
     public partial class ConfigSection
     {
-        protected virtual void Gather() { }
+        /// <summary>Copies the live settings into the stored items; called before writing.</summary>
+        protected internal virtual void Gather() { }
+
+        /// <summary>Copies the stored items into the live settings; called after reading.</summary>
         public virtual void Apply() { }
     }
     public partial class GeneralConfigSection : ConfigSection { }
     public partial class ConfigFile { }
-    public partial class ConfigParameter { }
+    public abstract partial class ConfigParameter { }
 }
 namespace Quasar.GameUtils.Scores
 {
+    /// <summary>All is the lowest value: the game steps from Daily down to All one value at a time.</summary>
     public enum ScorePeriod { All, AllTime = All, Overall = All, World = All, Monthly, Weekly, Daily }
     public enum SearchMode { }
-    public partial class ScoreOrganizer<T>
+    public partial class ScoreOrganizer<T> where T : Quasar.GameUtils.XBLIG.Scores.XBLIGHighscore, System.IComparable<T>, new()
     {
-        protected virtual int GetHighscores(List<T> space, SearchMode searchMode, PlayerIndex playerIndex, ScorePeriod scorePeriod) { return 0; }
+        protected internal virtual int GetHighscores(List<T> space, SearchMode searchMode, PlayerIndex playerIndex, ScorePeriod scorePeriod) { return FillBoard(space, scorePeriod); }
         public virtual void NotifyScores(PlayerIndex playerIndex) { }
-        public virtual void CheckPrune(List<T> list, ScorePeriod period, bool isAggregate) { }
+        public virtual void CheckPrune(List<T> list, ScorePeriod period, bool isAggregate) { PruneToMax(list, period); }
     }
     public partial class Highscore { }
 }
 namespace Quasar.GameUtils.XBLIG.Scores
 {
-    public partial class XBLIGHighscore
+    public partial class XBLIGHighscore : Quasar.GameUtils.Scores.Highscore
     {
-        public virtual void Write(BinaryWriter writer) { }
-        public virtual bool Read(BinaryReader reader) { return true; }
-        protected virtual void DoEncode(StringBuilder sb) { }
+        public virtual void Write(BinaryWriter writer) { WriteBase(writer); }
+        public virtual bool Read(BinaryReader reader) { return ReadBase(reader); }
+        protected internal virtual void DoEncode(StringBuilder sb) { EncodeBase(sb); }
         public virtual long CheckSum { get { return 0; } }
-        protected virtual bool DoDecode(string[] parts) { return true; }
+        protected virtual bool DoDecode(string[] parts) { return DecodeBase(parts); }
     }
-    public partial class XBLIGScoreManager<T>
+    public partial class XBLIGScoreManager<T> where T : XBLIGHighscore, System.IComparable<T>, new()
     {
         public virtual void Update() { }
     }
-    public partial class XBLIGDebugScoreSection<T> : Quasar.GameUtils.Sections.ExtraSection { }
+    public partial class XBLIGDebugScoreSection<T> : Quasar.GameUtils.Sections.ExtraSection where T : XBLIGHighscore, System.IComparable<T>, new() { }
 }
 namespace Quasar.GameUtils.Template.Controls
 {
-    public partial class ProHighscores<T> : Quasar.GUI.Controls.InteractiveControl { }
+    public partial class ProHighscores<T> : Quasar.GUI.Controls.InteractiveControl where T : Quasar.GameUtils.XBLIG.Scores.XBLIGHighscore, System.IComparable<T>, new() { }
 }
 namespace Quasar.GameUtils.Awards
 {

@@ -12,7 +12,8 @@ namespace Quasar.GUI
     public partial class Layout { }
     public partial class Dialog { }
     public enum DialogResult { OK, Ok = OK, Cancel, Yes, No }
-    public enum DialogOptions { Ok, OK = Ok, OkCancel, YesNo }
+    /// <summary>Which answers a dialog takes: OK alone, OK | Cancel, or Yes/No.</summary>
+    [System.Flags] public enum DialogOptions { Ok = 1, OK = Ok, Cancel = 2, OkCancel = Ok | Cancel, YesNo = 4 }
 }
 namespace Quasar.GUI.Controls
 {
@@ -45,30 +46,36 @@ namespace Quasar.Items._2D
 {
     public partial class BasicText : Quasar.RenderItem { }
 }
+namespace Quasar.GUI.Template
+{
+    public partial class Template
+    {
+        public virtual Vector2 GetButtonSize(Quasar.GUI.Controls.GroupControls.Button button) { return Vector2.Zero; }
+    }
+}
 namespace Quasar.GameUtils.Template
 {
-    public partial class GameTemplate : System.IDisposable
+    public partial class GameTemplate : Quasar.GUI.Template.Template, System.IDisposable
     {
-        public virtual Quasar.GUI.Elements.GroupControlElement CreateGroupControl(Quasar.GUI.Controls.GroupControls.GroupControl control, Quasar.GUI.Controls.Group group) { return null; }
-        public virtual Quasar.GUI.Elements.DialogNode CreateDialog(Quasar.GUI.Layout layout, Quasar.GUI.Dialog dialog) { return null; }
-        public virtual Quasar.GUI.Elements.GroupNode CreateGroup(Quasar.GUI.Controls.Group group) { return null; }
+        public virtual Quasar.GUI.Elements.GroupControlElement CreateGroupControl(Quasar.GUI.Controls.GroupControls.GroupControl control, Quasar.GUI.Controls.Group group) { return new Quasar.GUI.Elements.GroupControlElement(control); }
+        public virtual Quasar.GUI.Elements.DialogNode CreateDialog(Quasar.GUI.Layout layout, Quasar.GUI.Dialog dialog) { return new Quasar.GUI.Elements.DialogNode(dialog); }
+        public virtual Quasar.GUI.Elements.GroupNode CreateGroup(Quasar.GUI.Controls.Group group) { return new Quasar.GUI.Elements.GroupNode(group); }
         public virtual Quasar.Element CreateControl(Quasar.GUI.Control control) { return null; }
         protected virtual void CreateElement(Quasar.GUI.Layout layout, Quasar.GUI.Elements.LayoutElement element) { }
-        public virtual Vector2 GetButtonSize(Quasar.GUI.Controls.GroupControls.Button button) { return Vector2.Zero; }
         public virtual void Dispose() { }
     }
     public partial class TemplateManager { }
 }
 namespace Quasar.GameUtils.Template.Controls
 {
-    public partial class PressAToStart : Quasar.GUI.Control { }
+    public partial class PressAToStart : Quasar.GUI.Controls.InteractiveControl { }
 }
 namespace Quasar.GameUtils.Sections
 {
     public partial class GUISection : GameSection { }
-    public partial class MultiplayerShowResultsSection : GUISection { }
-    public partial class DynamicHighScoresSection : GUISection { }
-    public partial class SplashScreenSection : GUISection { }
+    public static partial class MultiplayerShowResultsSection { }
+    public static partial class DynamicHighScoresSection { }
+    public static partial class SplashScreenSection { }
     public partial class ExceptionSection : GUISection { }
     public partial class HowToPlaySection : GUISection { }
     public partial class CreditsSection : GUISection { }
@@ -77,7 +84,7 @@ namespace Quasar.GameUtils.OtherGames { public partial class OtherGamesSection :
 namespace Quasar.GameUtils.Game { public static partial class ArcadeGameTemplate { } }
 namespace Quasar.Input
 {
-    public static partial class InputManager { }
-    public partial class Gamepad { public enum DeadZoneTypes { } public partial class DeadZoneSetting { } }
+    public partial class InputManager { }
+    public partial class Gamepad { public enum DeadZoneTypes { AccurateConvergent } public partial class DeadZoneSetting { } }
     public partial class DefaultXboxGamepadGroup { }
 }

@@ -8,7 +8,7 @@ namespace Quasar.GameUtils.Network
     public partial interface IPacketWriter { }
     public partial interface IPacketReader { }
     public partial interface ISessionProperties { }
-    public partial class Session { }
+    public partial class Session : System.IDisposable { }
     public partial class NetworkInterface { }
     public partial class NetworkSessionJoinException : System.Exception { }
     public enum SessionType { PlayerMatch, LocalMatch, Online = PlayerMatch, SystemLink = LocalMatch }
@@ -27,7 +27,16 @@ namespace Quasar.GameUtils.XBLIG.Network { public static partial class XBLIGNetw
 namespace Quasar.GameUtils.Game
 {
     public partial interface ISignedInGamer { }
-    public enum GamerPresenceMode { }
+    public enum GamerPresenceMode
+    {
+        AnsweredQuestions, AtMainMenu, AtMenu, CharacterMenu, CompletedBonusGamePoints, Customize,
+        CustomizingCharacterOrSkill, FoundMatchingTournament, Loading, MainMenuUI, Menu_SettingsOptions,
+        Menus, MultiplayerModeSelect, SelectingSettings, WatchingCutScene
+    }
 }
 namespace Quasar.GameUtils.Player { public static partial class Player { } }
-namespace Microsoft.Xna.Framework.GamerServices { public static partial class Guide { } }
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    public static partial class Guide { }
+    public partial class Gamer { }
+}

@@ -12,9 +12,22 @@ namespace Quasar
         public Vector3 Scale = Vector3.One;
         public bool IgnoreParent;
 
+        /// <summary>Scale, then rotation, then translation; setting it splits the matrix back into the three values.</summary>
         public Matrix Matrix
         {
             get { return Matrix.CreateScale(Scale) * Matrix.CreateFromQuaternion(Rotation) * Matrix.CreateTranslation(Translation); }
+            set
+            {
+                Vector3 scale;
+                Quaternion rotation;
+                Vector3 translation;
+                if (value.Decompose(out scale, out rotation, out translation))
+                {
+                    Scale = scale;
+                    Rotation = rotation;
+                    Translation = translation;
+                }
+            }
         }
 
         public Matrix WorldMatrix { get { return Matrix; } }
@@ -60,6 +73,23 @@ namespace Quasar
     public partial class RenderItem
     {
         private readonly List<Quasar.Meshes.Mesh> meshes = new List<Quasar.Meshes.Mesh>();
+        private readonly List<Quasar.Elements.Light> lights = new List<Quasar.Elements.Light>();
+
+        public RenderItem() { }
+
+        public RenderItem(Quasar.Meshes.Mesh mesh)
+        {
+            addMesh(mesh);
+        }
+
+        public float Alpha { get; set; } = 1f;
+
+        /// <summary>Adds a light that lights this item only.</summary>
+        public void addLight(Quasar.Elements.Light light)
+        {
+            if (light != null)
+                lights.Add(light);
+        }
 
         public IList<Quasar.Meshes.Mesh> Meshes { get { return meshes; } }
 
@@ -87,9 +117,20 @@ namespace Quasar
     public partial class Scene
     {
         private readonly List<Element> items = new List<Element>();
+        private readonly List<Quasar.Elements.Light> lights = new List<Quasar.Elements.Light>();
+
+        /// <summary>The scene being updated right now (the last one, between updates).</summary>
+        public static Scene CurrentInstance { get; private set; }
 
         public bool Enabled { get; set; } = true;
         public IList<Element> Items { get { return items; } }
+        public Quasar.Elements.Camera Camera { get; set; }
+
+        public void addLight(Quasar.Elements.Light light)
+        {
+            if (light != null)
+                lights.Add(light);
+        }
 
         public void Add(Element element)
         {
@@ -105,6 +146,7 @@ namespace Quasar
         /// <summary>Updates every item of the scene.</summary>
         protected void UpdateItems()
         {
+            CurrentInstance = this;
             foreach (Element item in items.ToArray())
                 item.Update();
         }

@@ -10,6 +10,7 @@ namespace Quasar
         public virtual void Dispose() { }
     }
     public partial class RenderItem : Element { }
+    public partial class Audio : System.IDisposable { }
     public partial class Scene : System.IDisposable
     {
         public virtual void Update() { if (Enabled) UpdateItems(); }
@@ -46,9 +47,28 @@ namespace Quasar.Meshes.Text
     public partial class BitmapFont { }
     public partial class TextMesh : Quasar.Meshes.Mesh { }
     public partial class TextBoxMesh : TextMesh { }
-    public enum HorizontalAlignment { Left, Center, Right }
-    public enum VerticalAlignment { Top, Center, Bottom }
-    [System.Flags] public enum AppendNumberOptions { None = 0 }
+    public enum HorizontalAlignment { Left, Center, Right, LEFT = Left, RIGHT = Right }
+    public enum VerticalAlignment { Top, Middle, Bottom, Center = Middle, BOTTOM = Bottom }
+    [System.Flags]
+    public enum AppendNumberOptions
+    {
+        None = 0,
+        NumberGroup = 1,
+        PositiveSign = 2,
+        ReserveSpaceForSign = 4,
+        KeepNonSignificantZeroOnLeft = 8,
+        TrimZeros = 16,
+        Comma = NumberGroup,
+        ThousandsSeparator = NumberGroup,
+        UseThousandSeparator = NumberGroup,
+        IncludeSign = PositiveSign,
+        ShowPlusSign = PositiveSign,
+        Multiplayer = PositiveSign,
+        LeadingZeros = KeepNonSignificantZeroOnLeft,
+        DecimalPlaces = None,
+        PadLeft = None,
+        Exactly3 = None
+    }
     public partial class TextDrawProperties { }
     public partial class TextBoxDrawProperties : TextDrawProperties { }
     public static partial class BitmapFontManager { }
@@ -63,22 +83,21 @@ namespace Quasar.Global.Vertex
 }
 namespace Quasar.Global
 {
-    public static partial class Layout2D { public partial class LayoutData { } }
+    public static partial class Layout2D { public partial struct LayoutData { } }
 }
 namespace Quasar.Global.Utils { public static partial class Picking { } }
 namespace Quasar.Particles
 {
-    public partial class ParticleSystem { }
+    public partial class ParticleSystem : Quasar.Element { }
 }
 namespace Quasar.Audios
 {
-    public partial class Audio { }
-    public partial class SimpleAudio : Audio { }
-    public partial class PooledAudio : Audio { }
-    public partial class GroupedAudio : Audio { }
+    public partial class SimpleAudio : Quasar.Audio { }
+    public partial class PooledAudio : Quasar.Audio { }
+    public partial class GroupedAudio : Quasar.Audio { }
     public static partial class SoundEffectManager { }
 }
-namespace Quasar.GameUtils.Audio { public static partial class XACTJukebox { } }
+namespace Quasar.GameUtils.Audio { public partial class XACTJukebox { } }
 namespace Quasar.Render
 {
     public partial class RenderPass { }

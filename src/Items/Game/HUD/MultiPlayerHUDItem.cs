@@ -3,9 +3,7 @@ using System.Text;
 using Microsoft.Xna.Framework;
 
 using Quasar;
-using Quasar.Config;
 using Quasar.Elements.Cameras;
-using Quasar.Interfaces;
 using Quasar.Language;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.Global;

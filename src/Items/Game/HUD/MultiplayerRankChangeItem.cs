@@ -13,7 +13,6 @@ using Quasar.GameUtils.Meshes;
 using Quasar.GameUtils.Template;
 using Quasar.Global;
 using static Quasar.Global.Layout2D;
-using static Quasar.Global.Timer;
 using Quasar.Input;
 using Quasar.Language;
 using Quasar.Meshes.Text;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Quasar;
 using Quasar.Meshes;
 using Quasar.Meshes.Text;
-using Quasar.Config;
 using Quasar.Textures;
 
 using Quasar.Global;

@@ -17,7 +17,6 @@ using Quasar.GameUtils.Logic.Mode;
 using Quasar;
 using Quasar.Elements.Cameras;
 using Quasar.Global;
-using Quasar.Meshes.Palette;
 using Quasar.Input;
 using Quasar.Audios;
 using Quasar.Textures;
@@ -54,43 +53,43 @@ namespace FiringRange2.Items.Game.HUD
             this.addMesh(back);
 
             LayoutData detailLayout;
-            Global.Layout2D.InsideBorderLayout(backLayout, 15, out detailLayout);
+            Quasar.Global.Layout2D.InsideBorderLayout(backLayout, 15, out detailLayout);
 
             LayoutData buttonsLayout, remainLayout;
             // A fixed 40-unit strip is taken for the OK prompt, and the rest holds the round title
             // and the two detail boxes.
-            Global.Layout2D.VerticalFloatFixedLayout(detailLayout, 40, 0, out buttonsLayout, out remainLayout);
+            Quasar.Global.Layout2D.VerticalFloatFixedLayout(detailLayout, 40, 0, out buttonsLayout, out remainLayout);
 
             LayoutData remainInside;
-            Global.Layout2D.InsideBorderLayout(remainLayout, 15, out remainInside);
+            Quasar.Global.Layout2D.InsideBorderLayout(remainLayout, 15, out remainInside);
 
             LayoutData shortDescriptions, weaponLayout;
-            Global.Layout2D.VerticalFixedFloatLayout(remainInside, 80, 0, out shortDescriptions, out weaponLayout);
+            Quasar.Global.Layout2D.VerticalFixedFloatLayout(remainInside, 80, 0, out shortDescriptions, out weaponLayout);
 
             LayoutData detail1, detail2;
             // The weapon area is split into a 2x1 grid with a 20-unit gap; index 0 is the weapon
             // box and index 1 the goal score box.
-            Global.Layout2D.GridLayout(weaponLayout, 2, 1, 20, 0, out detail1);
-            Global.Layout2D.GridLayout(weaponLayout, 2, 1, 20, 1, out detail2);
+            Quasar.Global.Layout2D.GridLayout(weaponLayout, 2, 1, 20, 0, out detail1);
+            Quasar.Global.Layout2D.GridLayout(weaponLayout, 2, 1, 20, 1, out detail2);
 
             // Both boxes are held to a 1.5 aspect ratio so they keep their shape whatever the grid
             // cell size is.
-            Global.Layout2D.KeepAspectRatio(detail1, 1.5f, out detail1);
-            Global.Layout2D.KeepAspectRatio(detail2, 1.5f, out detail2);
+            Quasar.Global.Layout2D.KeepAspectRatio(detail1, 1.5f, out detail1);
+            Quasar.Global.Layout2D.KeepAspectRatio(detail2, 1.5f, out detail2);
 
             LayoutData detail1Inside, detail2Inside;
-            Global.Layout2D.InsideBorderLayout(detail1, 15, out detail1Inside);
-            Global.Layout2D.InsideBorderLayout(detail2, 15, out detail2Inside);
+            Quasar.Global.Layout2D.InsideBorderLayout(detail1, 15, out detail1Inside);
+            Quasar.Global.Layout2D.InsideBorderLayout(detail2, 15, out detail2Inside);
 
             LayoutData detail1Text, detail2Text, detail1Remain;
-            Global.Layout2D.VerticalFixedFloatLayout(detail1Inside, 60, 0, out detail1Text, out detail1Remain);
+            Quasar.Global.Layout2D.VerticalFixedFloatLayout(detail1Inside, 60, 0, out detail1Text, out detail1Remain);
             LayoutData detail2Remain;
-            Global.Layout2D.VerticalFixedFloatLayout(detail2Inside, 60, 0, out detail2Text, out detail2Remain);
+            Quasar.Global.Layout2D.VerticalFixedFloatLayout(detail2Inside, 60, 0, out detail2Text, out detail2Remain);
 
-            Global.Layout2D.InsideBorderLayout(detail1Remain, 15, out detail1Remain);
+            Quasar.Global.Layout2D.InsideBorderLayout(detail1Remain, 15, out detail1Remain);
 
-            Global.Layout2D.InsideHorizontalBorderLayout(detail2Remain, 10, out detail2Remain);
-            Global.Layout2D.InsideHorizontalBorderLayout(buttonsLayout, 10, out buttonsLayout);
+            Quasar.Global.Layout2D.InsideHorizontalBorderLayout(detail2Remain, 10, out detail2Remain);
+            Quasar.Global.Layout2D.InsideHorizontalBorderLayout(buttonsLayout, 10, out buttonsLayout);
 
             HUDDetailRectangle shortDescDetails = new HUDDetailRectangle(remainLayout);
             this.addMesh(shortDescDetails);
@@ -129,7 +128,7 @@ namespace FiringRange2.Items.Game.HUD
 
             // The image box inside the weapon detail is also held to 1.5 so the weapon texture is
             // not stretched.
-            Global.Layout2D.KeepAspectRatio(detail1Remain, 1.5f, out detail1Remain);
+            Quasar.Global.Layout2D.KeepAspectRatio(detail1Remain, 1.5f, out detail1Remain);
             // The pistol texture is only the starting image; Show() swaps it for the current
             // weapon type.
             weapon = new Sized2DRectangleMesh(detail1Remain, TextureManager.Textures["Weapon_Pistol"]);

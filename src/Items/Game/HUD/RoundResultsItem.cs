@@ -12,7 +12,6 @@ using Quasar.GameUtils.Meshes;
 using Quasar.Meshes.Text;
 using Quasar.GameUtils.Template;
 using Quasar.Global;
-using Quasar.GameUtils.Meshes.Element3D;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.Language;
 using Quasar.Input;

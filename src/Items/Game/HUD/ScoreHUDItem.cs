@@ -62,7 +62,7 @@ namespace FiringRange2.Items.Game.HUD
             nextScore = new TextMesh(ExtendedGameTemplate.HUDFont, new TextDrawProperties(0.5f, new Vector2(-Camera2D.PseudoBackBufferWidth * 0.45f + 15 + 5 + 166, -Camera2D.PseudoBackBufferHeight * 0.45f + 15)), 40, true);
             addMesh(nextScore);
 
-            nextBar = new NextBar();
+            nextBar = new NextBar(false);
             nextBar.Transform.Translation = new Vector3(-Camera2D.PseudoBackBufferWidth * 0.45f + 12, -Camera2D.PseudoBackBufferHeight * 0.45f + 15, 0f);
             addChild(nextBar);
         }

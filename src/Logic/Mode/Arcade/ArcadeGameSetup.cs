@@ -1,6 +1,5 @@
 using Quasar.GameUtils.Logic.Mode;
 using Microsoft.Xna.Framework;
-using Quasar.GameUtils.Stage;
 
 namespace FiringRange2.Logic.Mode.Arcade
 {

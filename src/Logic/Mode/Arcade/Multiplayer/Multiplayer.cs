@@ -5,7 +5,6 @@ using FiringRange2.Logic.Stage;
 using static FiringRange2.Logic.Stage.Weapon;
 using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Logic.Mode;
-using Quasar.GameUtils.Menu.Message;
 using Quasar.GameUtils.Network;
 using Quasar.GameUtils.Sections;
 using Quasar.Global;
@@ -516,18 +515,13 @@ namespace FiringRange2.Logic.Mode.Arcade.Multiplayer
 		{
 			try
 			{
-				// Leaving while playing counts as a forfeit against the opponent's rank.
-				if (this.stageState == MultiplayerStageState.Playing)
-				{
-					this.persistentData.PastBattles.BattleForfeited(this.opponentData.RankPoints);
-				}
-
 				// OnSessionEnd listeners are not told when the local gamer chose to leave.
 				if (args.EndReason != SessionEndReason.LocalGamerLeft)
 				{
 					if (OnSessionEnd != null) OnSessionEnd(args.EndReason);
 				}
 
+				// Reset counts a forfeit when the stage was playing.
 				Reset();
 			}
 			catch (Exception e)

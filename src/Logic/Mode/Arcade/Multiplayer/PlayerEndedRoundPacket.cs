@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Quasar.GameUtils.Network;
-using XBLIGGameUtils;
 
 namespace FiringRange2.Logic.Mode.Arcade.Multiplayer
 {

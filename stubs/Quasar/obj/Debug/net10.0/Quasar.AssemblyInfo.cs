@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Quasar")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+f6a27fd5d74048afbab5ecc0de1578939cb92a76")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+edb3684727fcb31edb78bfaf2f5ab09319c6ba4d")]
 [assembly: System.Reflection.AssemblyProductAttribute("Quasar")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Quasar")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
