@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Microsoft.Xna.Framework.Storage;
 using Quasar.GameUtils.Game;
+using Quasar.GameUtils.Stats;
 using Quasar.GameUtils.XBLIG.Game;
 using Quasar.GameUtils.XBLIG.Network;
 using Xunit;
@@ -24,6 +25,9 @@ namespace FiringRange2.Tests
         {
             SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "fr2-tests-" + Guid.NewGuid().ToString("N"));
             StorageDevice.RootFolder = SaveFolder;
+            // The managers are loaded from the save folder of this run.
+            StatsManager.Instance = new StatsManager();
+            FiringRange2.Scores.GameScoreManager.Instance.Load();
             xnaGame = new SimpleXNAGame(1280, 720, true, true, true, false);
             XBLIGPlatformInterface.Init(xnaGame);
             XBLIGNetworkInterface.Init(xnaGame);

@@ -57,10 +57,9 @@ namespace Quasar.GameUtils.Sections
                 scene.Update();
         }
 
+        /// <summary>Forgets the scenes; a section disposes the scenes it owns itself.</summary>
         public virtual void Dispose()
         {
-            foreach (Scene scene in scenes)
-                scene.Dispose();
             scenes.Clear();
         }
     }
