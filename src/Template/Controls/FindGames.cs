@@ -6,12 +6,14 @@ using Quasar.GameUtils.Network;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.Input;
+using Quasar.Language;
 using FiringRange2.Logic.Mode.Arcade;
 
 namespace FiringRange2.Template.Controls {
   /// <summary>
   /// Searches for sessions when shown and lists them MAX_LOBBIES at a time. Up/Down move the
-  /// selection, A joins the selected session, Start searches again and B cancels.
+  /// selection, A joins the selected session (a failed join shows why in a dialog), Start
+  /// searches again and B cancels.
   /// </summary>
   internal class FindGames : InteractiveControl {
     public const string Type = "FindGames";
@@ -90,6 +92,21 @@ namespace FiringRange2.Template.Controls {
         }
       } else {
         state = FindGamesState.ErrorJoining;
+
+        // The cause is told as when joining through an invite; any other error reads as not found.
+        string message;
+        switch(error) {
+          case SessionJoinError.Full:
+            message = "ERROR_SESSION_FULL".Translate();
+            break;
+          case SessionJoinError.NotJoinable:
+            message = "ERROR_SESSION_NOT_JOINABLE".Translate();
+            break;
+          default:
+            message = "ERROR_SESSION_NOT_FOUND".Translate();
+            break;
+        }
+        Layout.ShowMessage("ERROR".Translate(), message);
       }
     }
 

@@ -10,12 +10,14 @@ using Quasar.GameUtils.Meshes;
 using Quasar.Input;
 using Quasar.Language;
 using FiringRange2.Scores;
+using FiringRange2.Logic.Mode.Arcade;
+using Quasar.Global;
 
 namespace FiringRange2.Template.Controls
 {
     /// <summary>
-    /// Table of high-score rows drawn as meshes; the node only builds the layout and keeps the
-    /// selector and one ProHighScoreEntry per visible row.
+    /// Table of high-score rows drawn as meshes; the node builds the layout, keeps the selector and
+    /// one ProHighScoreEntry per visible row, and fills the rows from the selector on update.
     /// </summary>
     class ProHighScoresNode : RenderItem
     {
@@ -129,6 +131,28 @@ namespace FiringRange2.Template.Controls
             // The selector is stored only after the layout is built; the loop above uses the
             // parameter, not this field.
             this.selector = selector;
+        }
+
+        /// <summary>
+        /// Fills the rows from the selector's current page, blanking rows past its last score, and
+        /// the range filter and period labels.
+        /// </summary>
+        protected override void DoUpdate()
+        {
+            List<GameHighscore> page = selector.PageEntries;
+            for (int i = 0; i < entries.Count; i++)
+            {
+                bool used = i < page.Count;
+                entries[i].pos.Text = used ? (selector.Page * selector.ScoresPerPage + i + 1).ToString() : "";
+                entries[i].gamertag.Text = used ? page[i].Gamer : "";
+                entries[i].score.Text = used ? page[i].Score.LongToString("#,0") : "";
+                entries[i].level.Text = used ? page[i].Level.ToString() : "";
+            }
+
+            filterText.Text = LanguageExtender.Translate(GameScoreManager.Instance.ScoreOrganizer.RangeFilter == ArcadePersistentGameData.Ranges.Short ? "SHORT_RANGE" : "LONG_RANGE");
+            periodText.Text = selector.PeriodName;
+
+            base.DoUpdate();
         }
 
         public override void Dispose()

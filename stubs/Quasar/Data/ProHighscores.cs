@@ -1,7 +1,6 @@
-// Stand-in for the engine's high-score table control: pages a period's board; Up/Down (or LB/RB) page, LT/RT period, Left my best, Right challenge, B back.
+// Stand-in for the engine's high-score table control: pages a period's board for the game's node to show; Up/Down (or LB/RB) page, LT/RT period, Left my best, Right challenge, B back.
 using System;
 using System.Collections.Generic;
-using System.Text;
 using Microsoft.Xna.Framework;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
@@ -39,19 +38,25 @@ namespace Quasar.GameUtils.Template.Controls
         public event Action<ProHighscores<T>, PlayerIndex> OnCancel;
 
         /// <summary>The period shown.</summary>
-        internal ScorePeriod Period
+        public ScorePeriod Period
         {
             get { return period; }
         }
 
+        /// <summary>The period's name for the table's label.</summary>
+        public string PeriodName
+        {
+            get { return period == ScorePeriod.All ? "All Time" : period.ToString(); }
+        }
+
         /// <summary>The zero-based page shown.</summary>
-        internal int Page
+        public int Page
         {
             get { return page; }
         }
 
         /// <summary>The entries of the page shown, best first.</summary>
-        internal List<T> PageEntries
+        public List<T> PageEntries
         {
             get
             {
@@ -85,21 +90,6 @@ namespace Quasar.GameUtils.Template.Controls
         public override bool CheckClick(ClickType clickType, Vector2 position)
         {
             return false;
-        }
-
-        /// <summary>The text screen's view: period, page, and each row as rank, gamertag and the entry's own fields.</summary>
-        internal override void Describe(List<string> lines, bool focused)
-        {
-            lines.Add("  " + period + " scores, page " + (page + 1) + "/" + PageCount);
-            int rank = page * ScoresPerPage;
-            foreach (T entry in PageEntries)
-            {
-                StringBuilder sb = new StringBuilder();
-                entry.DoEncode(sb);
-                string[] fields = sb.ToString().Split(';');
-                rank++;
-                lines.Add("  " + rank + ". " + entry.Gamer + " " + string.Join(" ", fields, 2, fields.Length - 2));
-            }
         }
 
         private int PageCount

@@ -219,10 +219,10 @@ namespace Quasar.GameUtils.XBLIG.Scores
             StorageManager.Instance.Exec(PlayerIndex.One, Write, null, StorageManager.IOType.Write);
         }
 
-        /// <summary>Drops the local entries and reads them back from the save file.</summary>
+        /// <summary>Drops every entry and reads the local ones back from the save file.</summary>
         internal void Load()
         {
-            entries.RemoveAll(e => e.IsLocal);
+            entries.Clear();
             boards.Clear();
             StorageManager.Instance.Exec(PlayerIndex.One, Read, null, StorageManager.IOType.Read);
         }

@@ -11,7 +11,7 @@ namespace Microsoft.Xna.Framework.Storage
     public partial class StorageDevice
     {
         /// <summary>Folder that holds every container; a test points it at a temporary folder.</summary>
-        internal static string RootFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+        internal static string RootFolder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 
         /// <summary>The folder is always there.</summary>
         public bool IsConnected

@@ -13,6 +13,7 @@ namespace Quasar.GameUtils.XBLIG.Game
     /// optionally followed by a number of frames to hold it; "lstick X Y" / "rstick X Y" set a
     /// thumbstick until changed; "wait N" runs N frames with no button; "#" starts a comment.
     /// A held button is released for one frame after it, so the same button twice is two presses.
+    /// "hold B" keeps a button down across the commands that follow, until "release B".
     /// </summary>
     internal class TextGamepad
     {
@@ -27,6 +28,7 @@ namespace Quasar.GameUtils.XBLIG.Game
         };
 
         private Vector2 leftStick, rightStick;
+        private readonly HashSet<Buttons> kept = new HashSet<Buttons>();
         private Buttons? button;
         private int holdFrames;
 
@@ -56,6 +58,14 @@ namespace Quasar.GameUtils.XBLIG.Game
             }
 
             Buttons pressed;
+            if ((command == "hold" || command == "release") && parts.Length > 1 && names.TryGetValue(parts[1], out pressed))
+            {
+                if (command == "hold")
+                    kept.Add(pressed);
+                else
+                    kept.Remove(pressed);
+                return 1;
+            }
             if (!names.TryGetValue(parts[0], out pressed))
                 throw new FormatException("Unknown gamepad command: " + line.Trim());
             button = pressed;
@@ -66,7 +76,7 @@ namespace Quasar.GameUtils.XBLIG.Game
         /// <summary>Sets the pad state of the given frame of the current command.</summary>
         public void Feed(int frame)
         {
-            List<Buttons> held = new List<Buttons>();
+            List<Buttons> held = new List<Buttons>(kept);
             if (button.HasValue && frame < holdFrames)
                 held.Add(button.Value);
             InputManager.SetState(PlayerIndex.One, held, leftStick, rightStick);

@@ -104,12 +104,13 @@ namespace Quasar.GameUtils.Network
         public bool IsDataAvailable { get { return inbox.Count > 0; } }
 
         /// <summary>
-        /// Sends to every other gamer of the session.
+        /// Sends to every other gamer of the session; once the game has ended for this machine
+        /// (its host left) there is no one to send to.
         /// </summary>
         public void SendData(IPacketWriter writer, SendDataOptions options)
         {
             byte[] data = ((PacketBufferWriter)writer).TakeData();
-            if (!Owner.Members().Contains(Owner)) throw new InvalidOperationException("The gamer has left the session.");
+            if (Owner.IsDisposed) throw new ObjectDisposedException("Session");
             foreach (Session other in Owner.Members())
             {
                 if (other != Owner) other.LocalGamer.Deliver(Owner, data);
@@ -122,7 +123,7 @@ namespace Quasar.GameUtils.Network
         public void SendData(IPacketWriter writer, SendDataOptions options, INetworkGamer recipient)
         {
             byte[] data = ((PacketBufferWriter)writer).TakeData();
-            if (!Owner.Members().Contains(Owner)) throw new InvalidOperationException("The gamer has left the session.");
+            if (Owner.IsDisposed) throw new ObjectDisposedException("Session");
             Session to = ((NetworkGamer)recipient).Owner;
             if (Owner.Members().Contains(to)) to.LocalGamer.Deliver(Owner, data);
         }

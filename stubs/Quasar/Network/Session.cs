@@ -231,6 +231,8 @@ namespace Quasar.GameUtils.Network
             if (SessionEnded != null) SessionEnded(this, new SessionEndedEventArgs(SessionEndReason.LocalGamerLeft));
         }
 
+        internal bool IsDisposed { get { return disposed; } }
+
         internal List<Session> Members()
         {
             return Hub.Members;
