@@ -23,8 +23,8 @@ namespace FiringRange2.Tests
         private const string ToMenu = "Start\nwait 30";
 
         /// <summary>
-        /// From the main menu plays the short range: one missed shot, one target broken through the
-        /// stage's own objects, then leaves by the round results (round over) or the pause menu.
+        /// From the main menu plays the short range: one missed shot, then one target broken through
+        /// the stage's own objects, then leaves by the round results (round over) or the pause menu.
         /// </summary>
         private static long PlayRound(GameHost host, bool toRoundEnd)
         {
@@ -34,7 +34,8 @@ namespace FiringRange2.Tests
             {
                 host.Send("wait 30");
                 foreach (Target target in stage.Targets)
-                    target.Break(target.Position);
+                    if (target.Break(target.Position))
+                        break;
             }
             long score = stage.TargetManager.RoundScore;
             Assert.True(score > 0);
