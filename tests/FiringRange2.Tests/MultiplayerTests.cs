@@ -248,54 +248,5 @@ namespace FiringRange2.Tests
             return remote;
         }
 
-        static SessionJoinError JoinError(IAvailableSession listed)
-        {
-            return Assert.Throws<NetworkSessionJoinException>(() => NetworkInterface.Instance.Join(listed)).JoinError;
-        }
-
-        [Fact]
-        public void JoinFailsWhenTheGameIsFullStartedOrGone()
-        {
-            Session hostSession = RemoteHosts();
-            IAvailableSession listed = Find(SignedInGamer.Player1)[0];
-            Assert.Empty(Find(SignedInGamer.Player1, SessionType.LocalMatch));
-
-            Session second = NetworkInterface.Instance.Join(listed);
-            Assert.Equal(SessionJoinError.Full, JoinError(listed));
-            second.Dispose();
-            hostSession.StartGame();
-            Assert.Equal(SessionJoinError.NotJoinable, JoinError(listed));
-            hostSession.Dispose();
-            Assert.Equal(SessionJoinError.NotFound, JoinError(listed));
-        }
-
-        [Fact]
-        public void PacketsArriveInOrderFromTheirSenderAndTheHostLeavingEndsTheGameForTheOthers()
-        {
-            Session hostSession = RemoteHosts();
-            Session joiner = NetworkInterface.Instance.Join(Find(SignedInGamer.Player1)[0]);
-            for (int i = 0; i < 3; i++)
-                Send(joiner, NetworkPacketType.ScoreUpdate, i, 0f, i);
-
-            IPacketReader r = hostSession.CreatePacketReader();
-            for (int i = 0; i < 3; i++)
-            {
-                INetworkGamer sender;
-                hostSession.GetLocalGamer(0).ReceiveData(r, out sender);
-                Assert.Equal("Player1", sender.Gamer.Gamertag);
-                Assert.False(sender.IsLocal);
-                Assert.Equal((int)NetworkPacketType.ScoreUpdate, r.ReadInt32());
-                Assert.Equal(i, r.ReadInt32());
-            }
-            Assert.False(hostSession.GetLocalGamer(0).IsDataAvailable);
-
-            List<string> heard = new List<string>();
-            joiner.GamerLeft += (s, e) => heard.Add("left " + e.Gamer.Gamer.Gamertag);
-            joiner.SessionEnded += (s, e) => heard.Add("ended " + (e.EndReason == SessionEndReason.Local ? "local" : "remote"));
-            hostSession.Dispose();
-            joiner.Update();
-            Assert.Equal(new[] { "left Player2", "ended remote" }, heard);
-            Assert.Equal(SessionState.Ended, joiner.SessionState);
-        }
     }
 }

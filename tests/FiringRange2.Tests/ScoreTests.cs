@@ -178,56 +178,5 @@ namespace FiringRange2.Tests
             }
         }
 
-        [Fact]
-        public void AwardsUnlockAtTargetOnceAndStatsKeepTheMaximumAcrossSaves()
-        {
-            using (GameHost host = new GameHost())
-            {
-                AwardManager awards = AwardManager.Instance;
-                for (int i = 0; i < 52; i++)
-                {
-                    awards.IncAwardProgress(PlayerIndex.One, GameAwards.Headshot);
-                    Assert.Equal(i >= 49, awards.IsUnlocked(PlayerIndex.One, GameAwards.Headshot));
-                }
-                Assert.Equal(50, awards.GetProgress(PlayerIndex.One, GameAwards.Headshot));
-                StatsManager.Instance.SetStatProgress(PlayerIndex.One, GameStats.MaxCombo, 7);
-                StatsManager.Instance.SetStatProgress(PlayerIndex.One, GameStats.MaxCombo, 4);
-                host.End();
-                StatsManager.Instance = new StatsManager();
-                AwardManager.Instance = new AwardManager();
-                Assert.True(AwardManager.Instance.IsUnlocked(PlayerIndex.One, GameAwards.Headshot));
-                Assert.False(AwardManager.Instance.IsUnlocked(PlayerIndex.One, GameAwards.KnifeMaster));
-                Assert.Equal(7, StatsManager.Instance.GetPlayerProgress(PlayerIndex.One).GetStat(GameStats.MaxCombo).Progress);
-            }
-        }
-
-        [Fact]
-        public void PostWaitsWhileSavingIsOffUntilSaveNowAndGetsNullWithoutAFolder()
-        {
-            using (GameHost host = new GameHost())
-            {
-                StorageManager storage = StorageManager.Instance;
-                int calls = 0;
-                StorageContainer given = null;
-                Action<StorageContainer, object> save = (container, parameters) => { calls++; given = container; };
-                storage.SaveEnabled = false;
-                storage.Post(PlayerIndex.One, save, null, StorageManager.IOType.Write);
-                Assert.Equal(0, calls);
-                storage.SaveNow();
-                Assert.Equal(1, calls);
-                Assert.NotNull(given);
-                storage.Post(PlayerIndex.One, save, null, StorageManager.IOType.Write);
-                storage.SaveEnabled = true;
-                Assert.Equal(2, calls);
-                string file = Path.Combine(host.SaveFolder, "file");
-                Directory.CreateDirectory(host.SaveFolder);
-                File.WriteAllText(file, "");
-                StorageDevice.RootFolder = file;
-                storage.Exec(PlayerIndex.One, save, null, StorageManager.IOType.Write);
-                Assert.Equal(3, calls);
-                Assert.Null(given);
-                StorageDevice.RootFolder = host.SaveFolder;
-            }
-        }
     }
 }

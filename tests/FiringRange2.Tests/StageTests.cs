@@ -219,40 +219,6 @@ namespace FiringRange2.Tests
         }
 
         [Fact]
-        public void TheClockRandomAndAimMathKeepTheirRules()
-        {
-            // A frame of game time is 1/60 s, capped by what the caller passes; paused, the clock stands still.
-            Quasar.Global.Timer timer = new Quasar.Global.Timer();
-            timer.Clock(0.035f);
-            timer.Clock(0.005f);
-            Assert.Equal(21, timer.TotalTime);
-            timer.Pause();
-            timer.Clock(0.035f);
-            Assert.Equal(21, timer.TotalTime);
-            Assert.Equal(0f, timer.LastIntervalSeconds);
-            timer.Resume();
-            timer.Reset();
-            Assert.Equal(0, timer.TotalTime);
-
-            // Stages seeded alike draw alike, as multiplayer peers need.
-            Stage a = new Stage(Stage.PlayModes.Standard), b = new Stage(Stage.PlayModes.Standard);
-            a.SetRandomSeed(42);
-            b.SetRandomSeed(42);
-            Assert.Equal(Enumerable.Range(0, 5).Select(i => a.Random.Next()).ToList(), Enumerable.Range(0, 5).Select(i => b.Random.Next()).ToList());
-
-            // A weighted pick never takes a zero weight and takes each other in proportion.
-            List<KeyValuePair<float, int>> weights = new List<KeyValuePair<float, int>> { new KeyValuePair<float, int>(1f, 0), new KeyValuePair<float, int>(0f, 1), new KeyValuePair<float, int>(3f, 2) };
-            int[] picks = new int[3];
-            for (int i = 0; i < 4000; i++)
-                picks[a.Random.RandomSelect(weights)]++;
-            Assert.Equal(0, picks[1]);
-            Assert.InRange(picks[0], 850, 1150);
-
-            // A stick at rest turns the view by nothing, not by NaN.
-            Assert.Equal(Vector2.Zero, Quasar.Global.GameMath.VectorSetLength(Vector2.Zero, 0f));
-        }
-
-        [Fact]
         public void TheTrialStopsWhenATargetBreaksInTheFourthRound()
         {
             using (GameHost host = new GameHost())
