@@ -36,6 +36,9 @@ namespace Quasar.GameUtils.Game
 
         public GameSection CurrentGameSection { get; private set; }
 
+        /// <summary>True once the current section has run a frame, so what it shows is set up.</summary>
+        internal bool CurrentSectionRan { get; private set; }
+
         /// <summary>True once FinishGame was called: the loop ends after this frame.</summary>
         public bool Finished { get; private set; }
 
@@ -72,6 +75,7 @@ namespace Quasar.GameUtils.Game
         {
             GameSection old = CurrentGameSection;
             CurrentGameSection = section;
+            CurrentSectionRan = false;
             if (old != null && old != section)
                 old.Dispose();
             if (initSection && !section.Initialized)
@@ -132,7 +136,10 @@ namespace Quasar.GameUtils.Game
                 if (extra.Priority == Priority.Below)
                     extra.MainLoop();
             if (CurrentGameSection != null)
+            {
                 CurrentGameSection.MainLoop();
+                CurrentSectionRan = true;
+            }
             foreach (ExtraSection extra in extraSections.ToArray())
                 if (extra.Priority == Priority.Above)
                     extra.MainLoop();

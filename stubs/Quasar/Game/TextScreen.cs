@@ -26,8 +26,11 @@ namespace Quasar.GameUtils.XBLIG.Game
             this.output = output;
         }
 
-        public void Show(BaseGame game)
+        /// <summary>Prints the screen if it changed; past the start, a section that has not run a frame yet is shown after it has.</summary>
+        public void Show(BaseGame game, bool atStart = false)
         {
+            if (!atStart && !game.CurrentSectionRan)
+                return;
             string screen = Describe(game.CurrentGameSection);
             if (screen == last)
                 return;

@@ -36,7 +36,7 @@ namespace Quasar.GameUtils.XBLIG.Game
             screen = new TextScreen(output);
             pad = new TextGamepad();
             game.Start();
-            screen.Show(game);
+            screen.Show(game, true);
         }
 
         /// <summary>Runs one text gamepad command, then shows the screen if it changed.</summary>
