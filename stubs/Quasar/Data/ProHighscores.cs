@@ -37,12 +37,6 @@ namespace Quasar.GameUtils.Template.Controls
 
         public event Action<ProHighscores<T>, PlayerIndex> OnCancel;
 
-        /// <summary>The period shown.</summary>
-        public ScorePeriod Period
-        {
-            get { return period; }
-        }
-
         /// <summary>The period's name for the table's label.</summary>
         public string PeriodName
         {
