@@ -93,20 +93,8 @@ namespace FiringRange2.Template.Controls {
       } else {
         state = FindGamesState.ErrorJoining;
 
-        // The cause is told as when joining through an invite; any other error reads as not found.
-        string message;
-        switch(error) {
-          case SessionJoinError.Full:
-            message = "ERROR_SESSION_FULL".Translate();
-            break;
-          case SessionJoinError.NotJoinable:
-            message = "ERROR_SESSION_NOT_JOINABLE".Translate();
-            break;
-          default:
-            message = "ERROR_SESSION_NOT_FOUND".Translate();
-            break;
-        }
-        Layout.ShowMessage("ERROR".Translate(), message);
+        // The cause is told as when joining through an invite.
+        Layout.ShowMessage("ERROR".Translate(), FiringRange2.Sections.MultiplayerJoinGameSection.JoinErrorMessage(error));
       }
     }
 
