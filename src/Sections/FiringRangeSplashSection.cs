@@ -38,8 +38,6 @@ namespace FiringRange2.Sections
         /// </summary>
         public const int StateID = 3;
 
-
-
         private PressAToStart pressAToStart;
 
         /// <summary>

@@ -53,32 +53,24 @@ namespace FiringRange2.Sections
             }
             else
             {
-                Layout.ShowDialog("ERROR".Translate(), JoinErrorMessage(error), Quasar.GUI.DialogOptions.OK, OnErrorConfirm);
-            }
-        }
+                string message = string.Empty;
+                switch (error)
+                {
+                    // Any unknown join error is reported as session not found.
+                    case SessionJoinError.NotFound:
+                    default:
+                        message = "ERROR_SESSION_NOT_FOUND".Translate();
+                        break;
+                    case SessionJoinError.NotJoinable:
+                        message = "ERROR_SESSION_NOT_JOINABLE".Translate();
+                        break;
+                    case SessionJoinError.Full:
+                        message = "ERROR_SESSION_FULL".Translate();
+                        break;
+                }
 
-        /// <summary>
-        /// The text that tells why a join failed.
-        /// </summary>
-        internal static string JoinErrorMessage(SessionJoinError error)
-        {
-            string message = string.Empty;
-            switch (error)
-            {
-                // Any unknown join error is reported as session not found.
-                case SessionJoinError.NotFound:
-                default:
-                    message = "ERROR_SESSION_NOT_FOUND".Translate();
-                    break;
-                case SessionJoinError.NotJoinable:
-                    message = "ERROR_SESSION_NOT_JOINABLE".Translate();
-                    break;
-                case SessionJoinError.Full:
-                    message = "ERROR_SESSION_FULL".Translate();
-                    break;
+                Layout.ShowDialog("ERROR".Translate(), message, Quasar.GUI.DialogOptions.OK, OnErrorConfirm);
             }
-
-            return message;
         }
 
         private void OnErrorConfirm(DialogResult result, Microsoft.Xna.Framework.PlayerIndex whoPressed)

@@ -1,5 +1,4 @@
 using System;
-using Quasar;
 using Quasar.GUI.Elements;
 using Quasar.GameUtils.Template;
 using Quasar.GUI;

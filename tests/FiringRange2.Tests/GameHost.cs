@@ -12,18 +12,26 @@ using Xunit;
 namespace FiringRange2.Tests
 {
     /// <summary>
-    /// Runs the game as Program does, with a temporary save folder, fed one text gamepad command
-    /// at a time; Screen is what the text screen printed.
+    /// Runs the game as Program does, with a temporary save folder (deleted when disposed), fed one
+    /// text gamepad command at a time; Screen is what the text screen printed.
     /// </summary>
     internal sealed class GameHost : IDisposable
     {
         private readonly StringWriter output = new StringWriter();
-        private readonly XNAGame xnaGame;
+        private readonly bool fullVersion;
+        private XNAGame xnaGame;
         private bool ended;
 
         public GameHost(string saveFolder = null, bool fullVersion = false)
         {
             SaveFolder = saveFolder ?? Path.Combine(Path.GetTempPath(), "fr2-tests-" + Guid.NewGuid().ToString("N"));
+            this.fullVersion = fullVersion;
+            Start();
+        }
+
+        private void Start()
+        {
+            ended = false;
             StorageDevice.RootFolder = SaveFolder;
             // The managers are loaded from the save folder of this run.
             StatsManager.Instance = new StatsManager();
@@ -60,10 +68,19 @@ namespace FiringRange2.Tests
             xnaGame.End();
         }
 
+        /// <summary>Ends the game, then starts it again on the same save folder, as the next start of the program.</summary>
+        public void Restart()
+        {
+            End();
+            Start();
+        }
+
         public void Dispose()
         {
             End();
             PlatformInterface.Instance.IsTrial = true;
+            if (Directory.Exists(SaveFolder))
+                Directory.Delete(SaveFolder, true);
         }
     }
 }

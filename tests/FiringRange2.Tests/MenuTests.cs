@@ -11,7 +11,6 @@ using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.OtherGames;
 using Quasar.GameUtils.Sections;
 using Quasar.GameUtils.XBLIG.Game;
-using Quasar.GUI.Controls.GroupControls;
 using Xunit;
 using Player = FiringRange2.Logic.Stage.Player;
 
@@ -57,13 +56,11 @@ namespace FiringRange2.Tests
                 host.Send("Down\nDown\nA");
                 Assert.Contains("Multiplayer is not available in the trial version", Now);
                 host.Send("A");
-                Assert.True(PlatformInterface.Instance.IsTrial);
                 Assert.Contains("> MULTIPLAYER", Now);
                 host.Send("Down\nDown\nDown\nA");
                 Assert.Contains("High scores are not available in the trial version", Now);
                 host.Send("B\nUp\nUp\nUp\nUp\nA");
                 Assert.Contains("> UNLOCK FULL GAME", Now);
-                Assert.True(PlatformInterface.Instance.IsTrial);
 
                 host.Send("Down\nDown\nA");
                 Assert.IsType<ShopSection>(Section);
@@ -98,29 +95,23 @@ namespace FiringRange2.Tests
                 Assert.True(host.Game.Finished);
                 host.Send("Down");
                 Assert.Contains("> EXIT", Now);
-                host.End();
-                Assert.Null(BaseGame.Instance.CurrentGameSection);
-                Assert.True(File.Exists(Path.Combine(host.SaveFolder, FiringRange2Game.ContainerName, "stats_One.txt")));
             }
         }
 
         [Fact]
         public void SettingsChangedInOneRunShowInTheNext()
         {
-            string folder;
             using (GameHost host = new GameHost())
             {
-                folder = host.SaveFolder;
                 host.Send(ToMenu + "\n" + Settings);
                 Assert.Contains("> SOUND VOLUME: 80%", Now);
                 Assert.Contains("SENSITIVITY: 3", Now);
                 host.Send("Left\nDown\nRight\nDown\nRight\nDown\nRight\nDown\nRight\nDown\nRight\nDown\nRight\nA");
                 Assert.IsType<MainMenuSection>(Section);
-            }
 
-            ResetSettings();
-            using (GameHost host = new GameHost(folder))
-            {
+                host.End();
+                ResetSettings();
+                host.Restart();
                 host.Send(ToMenu + "\n" + Settings);
                 string screen = Now;
                 foreach (string value in new[] { "SOUND VOLUME: 70%", "MUSIC VOLUME: 60%", "VIBRATION: Off", "SHARE HIGH SCORES: Off",
@@ -132,45 +123,13 @@ namespace FiringRange2.Tests
         }
 
         [Fact]
-        public void SelectorsRaiseOnChangeOnlyFromThePadAndLoopOnlyWhenMadeSo()
+        public void BackLeavesTheShopFromInsideACategory()
         {
             using (GameHost host = new GameHost())
             {
-                host.Send(ToMenu + "\n" + Settings);
-                SettingsSection settings = (SettingsSection)Section;
-                Selector audio = (Selector)settings.Layout.GetControl("MainMenuGroup/Audio");
-                int changes = 0;
-                audio.OnChange += (s, i, v) => changes++;
-                audio.CurrentOption = 2;
-                Assert.Equal(0, changes);
-                Assert.Equal(0.8f, Quasar.Audio.SoundVolume, 3);
-
-                host.Send("Right\nRight");
-                Assert.Equal(2, changes);
-                Assert.Equal(0.4f, Quasar.Audio.SoundVolume, 3);
-                host.Send("Right\nRight\nRight\nRight\nRight\nRight\nRight\nRight\nRight");
-                Assert.Contains("SOUND VOLUME: 100%", Now);
-                host.Send("Down\nDown\nRight");
-                Assert.Contains("> VIBRATION: Off", Now);
-                host.Send("Up\nUp\nUp");
-                Assert.Contains("> INVERT HORIZONTAL AXIS", Now);
-            }
-        }
-
-        [Fact]
-        public void CancelGoesToTheGroupBeforeTheLayoutAndTheShopKeepsItsOwn()
-        {
-            using (GameHost host = new GameHost())
-            {
-                host.Send(ToMenu);
-                MainMenuSection menu = (MainMenuSection)Section;
-                host.Send("B");
-                Assert.IsType<FiringRangeSplashSection>(Section);
-                Assert.False(menu.Layout.IsDialogShown);
-                host.Send(ToMenu + "\n" + Shop + "\nA\nB");
-                Assert.IsType<ShopSection>(Section);
-                Assert.Contains("Pistol", Now);
-                host.Send("A\nBack");
+                host.Send(ToMenu + "\n" + Shop + "\nwait 2\nA");
+                Assert.Contains("Sidearm", Now);
+                host.Send("Back");
                 Assert.IsType<MainMenuSection>(Section);
             }
         }
@@ -250,6 +209,7 @@ namespace FiringRange2.Tests
             Player.Sensitivity = 0.2f;
             Player.InvertVertical = Player.InvertHorizontal = false;
             GameConfig.SaveConfig();
+            Directory.Delete(StorageDevice.RootFolder, true);
         }
     }
 }

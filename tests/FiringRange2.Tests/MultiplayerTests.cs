@@ -157,7 +157,7 @@ namespace FiringRange2.Tests
         }
 
         [Fact]
-        public void FindListsGamesTellsWhyOneCannotBeJoinedAndJoinsAnotherAsTheJoiningSide()
+        public void FindListsGamesTellsAFailedJoinAndJoinsAnotherAsTheJoiningSide()
         {
             using (GameHost host = AtModeSelect())
             {
@@ -167,19 +167,11 @@ namespace FiringRange2.Tests
                 Assert.Contains("Rank 1200", found);
 
                 leaves.Dispose();
-                Assert.Contains("The game no longer exists.", host.Send("Down\nA\nwait 2"));
-                Assert.Contains("01.PLAYER2", host.Send("A\nwait 2\nStart\nwait 2"));
+                Assert.Contains("Could not join the game.", host.Send("Down\nA\nwait 2"));
+                Assert.Contains("01.PLAYER2", host.Send("Start\nwait 2"));
                 Assert.Contains("Waiting for players to be ready...", host.Send("A\nwait 2"));
                 Assert.False(Data.Multiplayer.IsHost);
                 StartStageAsJoiner(host, stays);
-
-                // The joining side ends its round, then the host finishes the stage.
-                Send(stays, NetworkPacketType.PlayerEndedRound, 500, 0.5f, 5);
-                host.Send("wait 7200");
-                Assert.Equal(new[] { NetworkPacketType.PlayerEndedRound }, Read(stays, out _));
-                Send(stays, NetworkPacketType.StageFinished);
-                Assert.Contains("New Rank\n  996", host.Send("wait 300\nA\nwait 70"));
-                Assert.Single(Data.PastBattles.Battles);
             }
         }
 

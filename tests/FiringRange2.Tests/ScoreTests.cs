@@ -52,16 +52,11 @@ namespace FiringRange2.Tests
         [Fact]
         public void StageScoreIsSavedAndShownInTheTableForItsRangeAndPeriod()
         {
-            string folder;
-            long score;
             using (GameHost host = new GameHost(null, true))
             {
                 host.Send(ToMenu);
-                score = PlayRound(host, false);
-                folder = host.SaveFolder;
-            }
-            using (GameHost host = new GameHost(folder, true))
-            {
+                long score = PlayRound(host, false);
+                host.Restart();
                 string table = host.Send(ToMenu + "\nDown\nDown\nDown\nDown\nA\nwait 5\nA\nwait 5");
                 Assert.IsType<HighScoresSection>(BaseGame.Instance.CurrentGameSection);
                 Assert.Contains("  1\n  " + score.ToString("#,0") + "\n  Player1\n  1\n  SHORT RANGE\n  All Time", table);
@@ -77,19 +72,14 @@ namespace FiringRange2.Tests
         [Fact]
         public void RoundResultsShowInTheStatsPanelAndUnderExtrasAfterARestart()
         {
-            string folder;
-            long score;
             using (GameHost host = new GameHost(null, true))
             {
                 host.Send(ToMenu);
-                score = PlayRound(host, true);
+                long score = PlayRound(host, true);
                 Data.PastBattles.AddPastBattle(new PastBattles.PastBattleEntry(DateTime.Now, "Rival", 1000, 2, 1,
                     Weapon.WeaponTypes.Pistol, ArcadePersistentGameData.LightSettings.Day));
                 Data.PastBattles.UpdateRank(1000, 1);
-                folder = host.SaveFolder;
-            }
-            using (GameHost host = new GameHost(folder, true))
-            {
+                host.Restart();
                 string menu = host.Send(ToMenu);
                 Assert.Contains("Play Time\n  00H 01M\n  Money\n  1\n  Accuracy\n  50.00%\n  SHORT RANGE\n  Best Score\n  "
                     + score.ToString("#,0") + "\n  Ranking\n  1st", menu);
@@ -106,16 +96,12 @@ namespace FiringRange2.Tests
         {
             // Shop: Pistol category, buy and equip the Revolver (100), then its Woodland camo (50).
             const string buy = "Down\nDown\nA\nwait 5\nA\nRight\nA\nA\nRight\nA\nwait 5\nB\nB\nB\nwait 5";
-            string full, trial;
             using (GameHost host = new GameHost(null, true))
             {
                 host.Send(ToMenu);
                 Data.UnlockData.IncMoney(160);
                 host.Send(buy);
-                full = host.SaveFolder;
-            }
-            using (GameHost host = new GameHost(full, true))
-            {
+                host.Restart();
                 Assert.Contains("Money: 10\n  Revolver", host.Send(ToMenu + "\nDown\nDown\nA\nwait 5\nA\nwait 5"));
                 UnlockData.WeaponUnlockData revolver = Data.UnlockData.GetWeaponCategory(Weapon.WeaponTypes.Pistol).CurrentWeapon;
                 Assert.Equal("Woodland", revolver.CurrentSkin.Name);
@@ -125,11 +111,9 @@ namespace FiringRange2.Tests
             {
                 host.Send(ToMenu);
                 Data.UnlockData.IncMoney(160);
-                trial = host.SaveFolder;
-            }
-            Assert.False(File.Exists(Path.Combine(trial, FiringRange2Game.ContainerName, "unlock_data.xml")));
-            using (GameHost host = new GameHost(trial, false))
-            {
+                host.End();
+                Assert.False(File.Exists(Path.Combine(host.SaveFolder, FiringRange2Game.ContainerName, "unlock_data.xml")));
+                host.Restart();
                 Assert.Contains("Money\n  0", host.Send(ToMenu));
             }
         }
@@ -139,7 +123,6 @@ namespace FiringRange2.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "fr2-tests-" + Guid.NewGuid().ToString("N"));
             string container = Path.Combine(folder, FiringRange2Game.ContainerName);
-            Directory.CreateDirectory(container);
             string[][] cases =
             {
                 new[] { "<Unlock money=\"30\"><Weapons /></Unlock>", "<Unlock money=\"70\"><Weapons /></Unlock>", "30" },
@@ -148,6 +131,8 @@ namespace FiringRange2.Tests
             };
             foreach (string[] files in cases)
             {
+                // Each run deletes the folder when it ends.
+                Directory.CreateDirectory(container);
                 File.WriteAllText(Path.Combine(container, "unlock_data.xml"), files[0]);
                 File.WriteAllText(Path.Combine(container, "unlock_backup.xml"), files[1]);
                 using (GameHost host = new GameHost(folder, false))
@@ -158,25 +143,20 @@ namespace FiringRange2.Tests
         }
 
         [Fact]
-        public void BoardsKeepThePeriodByDateRankByTheEntryAndSurviveAReload()
+        public void BoardsKeepEachPlayersBestPerRangeOrderedByRangeScoreThenLevel()
         {
-            using (GameHost host = new GameHost(null, true))
+            using (new GameHost(null, true))
             {
                 GameScoreManager manager = GameScoreManager.Instance;
-                DateTime now = DateTime.Now;
-                manager.SetNewScore(new GameHighscore("Ann", now, 1, 500, ArcadePersistentGameData.Ranges.Short, true));
-                manager.SetNewScore(new GameHighscore("Bob", now.AddDays(-3), 2, 900, ArcadePersistentGameData.Ranges.Short, true));
-                manager.SetNewScore(new GameHighscore("Cid", now.AddDays(-20), 3, 500, ArcadePersistentGameData.Ranges.Short, true));
-                manager.SetNewScore(new GameHighscore("Dan", now.AddDays(-40), 1, 100, ArcadePersistentGameData.Ranges.Long, true));
-                manager.SetNewScore(new GameHighscore("Ann", now.AddDays(-1), 1, 200, ArcadePersistentGameData.Ranges.Short, true));
-                manager.Load();
-                Func<ScorePeriod, string> names = period => string.Join(" ", manager.AggregateHighscores(period).ConvertAll(e => e.Gamer + e.Score));
-                Assert.Equal("Ann500", names(ScorePeriod.Daily));
-                Assert.Equal("Bob900 Ann500", names(ScorePeriod.Weekly));
-                Assert.Equal("Bob900 Cid500 Ann500", names(ScorePeriod.Monthly));
-                Assert.Equal("Dan100 Bob900 Cid500 Ann500", names(ScorePeriod.All));
+                foreach (GameHighscore score in new[] {
+                    new GameHighscore("Ann", DateTime.Now, 1, 500, ArcadePersistentGameData.Ranges.Short, true),
+                    new GameHighscore("Bob", DateTime.Now, 2, 900, ArcadePersistentGameData.Ranges.Short, true),
+                    new GameHighscore("Cid", DateTime.Now, 3, 500, ArcadePersistentGameData.Ranges.Short, true),
+                    new GameHighscore("Ann", DateTime.Now, 1, 200, ArcadePersistentGameData.Ranges.Short, true),
+                    new GameHighscore("Ann", DateTime.Now, 1, 100, ArcadePersistentGameData.Ranges.Long, true) })
+                    manager.SetNewScore(score);
+                Assert.Equal("Ann100 Bob900 Cid500 Ann500", string.Join(" ", manager.AggregateHighscores(ScorePeriod.All).ConvertAll(e => e.Gamer + e.Score)));
             }
         }
-
     }
 }

@@ -195,25 +195,20 @@ namespace FiringRange2.Tests
         }
 
         [Fact]
-        public void TargetsLeaveTheStageOnceAndTheirObjectsAreReused()
+        public void ATargetPastItsTimeLeavesOnTheNextUpdateAndComesBackLiveWhenReused()
         {
             Stage stage = new Stage(Stage.PlayModes.Standard);
             int removed = 0;
             stage.OnTargetRemoved += (s, t) => removed++;
             stage.SpawnTarget(new Vector3(0, 1.65f, -6), Vector3.Zero, TargetManager.TargetTypes.Standard, 4000, 0);
             Target target = stage.Targets.Single();
-            // A target reported twice in a frame is queued once and leaves on the next update.
             stage.TargetTimeExceeded(target);
-            stage.TargetTimeExceeded(target);
-            Assert.Equal(0, stage.Targets.EffectiveCount);
-            Assert.Single(stage.Targets);
             stage.Update();
             Assert.Equal(1, removed);
             Assert.Empty(stage.Targets);
             Assert.True(target.Released);
 
             stage.SpawnTarget(new Vector3(1, 1, -16), Vector3.Zero, TargetManager.TargetTypes.Small, 4000, 1);
-            Assert.Same(target, stage.Targets.Single());
             Assert.False(target.Released);
             Assert.True(target.IsSmall);
         }

@@ -6,14 +6,13 @@ using Quasar.GameUtils.Network;
 using Quasar.GUI;
 using Quasar.GUI.Controls;
 using Quasar.Input;
-using Quasar.Language;
 using FiringRange2.Logic.Mode.Arcade;
 
 namespace FiringRange2.Template.Controls {
   /// <summary>
   /// Searches for sessions when shown and lists them MAX_LOBBIES at a time. Up/Down move the
-  /// selection, A joins the selected session (a failed join shows why in a dialog), Start
-  /// searches again and B cancels.
+  /// selection, A joins the selected session (a failed join sets ErrorJoining, which the list
+  /// shows), Start searches again and B cancels.
   /// </summary>
   internal class FindGames : InteractiveControl {
     public const string Type = "FindGames";
@@ -92,9 +91,6 @@ namespace FiringRange2.Template.Controls {
         }
       } else {
         state = FindGamesState.ErrorJoining;
-
-        // The cause is told as when joining through an invite.
-        Layout.ShowMessage("ERROR".Translate(), FiringRange2.Sections.MultiplayerJoinGameSection.JoinErrorMessage(error));
       }
     }
 

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Quasar;
-
 using Quasar.Audios;
 using Quasar.GameUtils.Meshes;
 using Quasar.Meshes.Text;
