@@ -375,14 +375,14 @@ namespace FiringRange2.Scenes
 
         public override void Dispose()
         {
-            // These unsubscribes let the stage drop its references to this scene; the
-            // Player.OnWeaponShoot handler is not detached here.
+            // These unsubscribes let the stage and its player drop their references to this scene.
             stage.OnTargetSpawn -= OnTargetSpawn;
             stage.OnTargetRemoved -= OnTargetRemoved;
             stage.OnTargetBroken -= stage_OnTargetBroken;
             stage.OnRoundPrepared -= stage_OnRoundPrepared;
             stage.OnRoundEnded -= stage_OnRoundEnded;
             stage.OnTargetHit -= stage_OnTargetHit;
+            stage.Player.OnWeaponShoot -= Player_OnWeaponShoot;
 
             if ( ambienceSound != null )
             {

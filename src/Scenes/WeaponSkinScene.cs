@@ -58,7 +58,7 @@ namespace FiringRange2.Scenes
 			float scale = GameMath.Clamp(0.48f, 1.4f, 0.175f / detailItem.Mesh.BoundingSphere.Radius);
 			// Offsets the pivot by the scaled bounding centre so the mesh turns about its middle;
 			// Y uses only 0.42 of the scale, so the model sits partly above the pivot.
-			weaponPivot.Transform.Translation = -detailItem.Mesh.BoundingSphere.Center * (new Vector3(0f, 0.42f * scale, scale)) + new Vector3(0f, 0f, 0f);
+			weaponPivot.Transform.Translation = -detailItem.Mesh.BoundingSphere.Center * (new Vector3(scale, 0.42f * scale, scale)) + new Vector3(0f, 0f, 0f);
 			weaponItem.Transform.Translation = new Vector3(0f, 0.05f, 0f);
 
 			weaponPivot.Transform.Scale = new Vector3(scale);

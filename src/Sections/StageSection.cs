@@ -63,8 +63,8 @@ namespace FiringRange2.Sections
             // Saving stays off for the whole stage and is turned back on only in Dispose.
             StorageManager.Instance.SaveEnabled = false;
 
-            // This handler is removed again in Dispose; the stage and ArcadeGameData handlers
-            // below are never removed.
+            // This handler and the ArcadeGameData one below are removed again in Dispose; the
+            // stage handlers below are never removed.
             GameManager.CurrentGame.OnStageFinished += new GameEventHandler(OnStageFinished);
 
             this.stage = stage;
@@ -532,6 +532,7 @@ namespace FiringRange2.Sections
             if (GameManager.CurrentGame != null)
             {
                 GameManager.CurrentGame.OnStageFinished -= new GameEventHandler(OnStageFinished);
+                ((FiringRange2.Logic.Mode.Arcade.ArcadeGameData)GameManager.CurrentGame).OnRoundEnded -= new Action(OnRoundEnded);
             }
 
             if (this.stageScene != null)

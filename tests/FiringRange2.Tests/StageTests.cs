@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using FiringRange2.Items.Game.HUD;
 using FiringRange2.Logic;
 using FiringRange2.Logic.Mode.Arcade;
 using FiringRange2.Logic.Stage;
@@ -11,6 +13,7 @@ using Quasar.GameUtils.Game;
 using Quasar.GameUtils.Logic.Mode;
 using Quasar.GameUtils.Scores;
 using Quasar.GameUtils.Stats;
+using Quasar.Meshes;
 using Xunit;
 using Stage = FiringRange2.Logic.Stage.Stage;
 
@@ -192,6 +195,21 @@ namespace FiringRange2.Tests
                 host.Send("RS");
                 Assert.Equal(Player.PlayerState.Knifing, player.State);
             }
+        }
+
+        [Fact]
+        public void TheHeatBarFillsOneCellPerEighthUpToTheTop()
+        {
+            NextBar bar = new NextBar(true);
+            Assert.Equal(2, RedCells(bar, 0.25f));
+            Assert.Equal(8, RedCells(bar, 1f));
+        }
+
+        static int RedCells(NextBar bar, float progress)
+        {
+            bar.UpdateProgress(progress);
+            var cells = (List<RectangleListMesh.RectangleData>)typeof(RectangleListMesh).GetField("rectangles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(bar.Mesh);
+            return cells.Count(c => c.Diffuse == new Vector4(1, 0, 0, 1));
         }
 
         [Fact]

@@ -183,6 +183,7 @@ namespace FiringRange2.Items.Game
             hands.clearMeshes();
 
             file = player.CurrentWeapon.WeaponData.Name;
+            if (shotAudio != null) shotAudio.Dispose();
             shotAudio = new PooledAudio(SoundEffectManager.SoundEffects["Guns/" + player.CurrentWeapon.WeaponData.Name + "Shot"], 5);
 
             hands.addMesh(MeshManager.Meshes["Arms/" + file + "HandMesh"]);
@@ -396,6 +397,8 @@ namespace FiringRange2.Items.Game
             // Unregister actions
             player.OnWeaponReload -= CurrentWeapon_OnWeaponReload;
             player.OnWeaponShoot -= CurrentWeapon_OnWeaponShoot;
+            player.OnWeaponSwitch -= OnWeaponSwitch;
+            player.OnWeaponEmptyClick -= player_OnWeaponEmptyClick;
             player.Stage.OnRoundPrepared -= Stage_OnRoundPrepared;
 
             if (breathOutSound != null) { breathOutSound.Dispose(); breathOutSound = null; }

@@ -48,6 +48,7 @@ namespace FiringRange2.Template.Controls
 
             scoresLayout.addMesh(rect);
             scoresLayout.addMesh(detailRect);
+            scoresLayout.addMesh(detailRect2);
 
 
             // One row per score on a page, so the row count must match selector.ScoresPerPage;

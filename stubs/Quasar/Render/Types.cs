@@ -63,7 +63,7 @@ namespace Quasar.Meshes.Text
         UseThousandSeparator = NumberGroup,
         IncludeSign = PositiveSign,
         ShowPlusSign = PositiveSign,
-        Multiplayer = PositiveSign,
+        Multiplayer = None,
         LeadingZeros = KeepNonSignificantZeroOnLeft,
         DecimalPlaces = None,
         PadLeft = None,

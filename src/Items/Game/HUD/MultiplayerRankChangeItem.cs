@@ -139,10 +139,10 @@ namespace FiringRange2.Items.Game.HUD
             // The StringBuilders are reused; setting Length to 0 clears the text from the last
             // time the panel was shown.
             previousRank.StringBuilder.Length = 0;
-            previousRank.StringBuilder.AppendNumber(pr, AppendNumberOptions.ShowPlusSign);
+            previousRank.StringBuilder.AppendNumber(pr, AppendNumberOptions.Multiplayer);
 
             rankChange.StringBuilder.Length = 0;
-            rankChange.StringBuilder.AppendNumber(pgd.PastBattles.LastRankVariation, AppendNumberOptions.Multiplayer);
+            rankChange.StringBuilder.AppendNumber(pgd.PastBattles.LastRankVariation, AppendNumberOptions.ShowPlusSign);
 
             newRank.StringBuilder.Length = 0;
             newRank.StringBuilder.AppendNumber(pgd.PastBattles.RankPoints);

@@ -53,9 +53,9 @@ namespace FiringRange2.Items.Game.HUD
             {
                 float diffValue = (float)i / (float)(isVertical ? V_RECTANGLE_COUNT : RECTANGLE_COUNT);
                 // The vertical bar inverts the threshold, so the cells fill from the highest index
-                // down; with value 0.25, i = 7 (1-7/8 = 0.125) and i = 6 (0.25 is not < 0.25, so
-                // only i = 7) are the filled ones.
-                if (isVertical) diffValue = 1 - diffValue;
+                // down; with value 0.25, i = 7 (1-8/8 = 0) and i = 6 (1-7/8 = 0.125) are the filled
+                // ones.
+                if (isVertical) diffValue = 1 - (float)(i + 1) / (float)V_RECTANGLE_COUNT;
 
                 if (isVertical)
                 {

@@ -8,15 +8,15 @@ using Quasar;
 namespace FiringRange2.Logic.Mode.Arcade.Multiplayer
 {
     /// <summary>
-    /// Carries one player's data to the opponent, sent in order so that older data is not applied
-    /// after newer.
+    /// Carries one player's data to the opponent, sent reliable so that it is not lost and in
+    /// order so that older data is not applied after newer.
     /// </summary>
     internal class PlayerDataPacket : Packet
     {
         private Multiplayer.PlayerData playerData;
         
         public PlayerDataPacket(Multiplayer multiplayer, Multiplayer.PlayerData playerData) :
-            base(NetworkPacketType.PlayerData, SendDataOptions.InOrder)
+            base(NetworkPacketType.PlayerData, SendDataOptions.ReliableInOrder)
         {
             this.playerData = playerData;
         }

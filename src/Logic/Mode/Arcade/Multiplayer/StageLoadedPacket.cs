@@ -11,10 +11,11 @@ namespace FiringRange2.Logic.Mode.Arcade.Multiplayer
         private INetworkGamer sender; 
 
         /// <summary>
-        /// Sent InOrder so it cannot overtake packets sent before it by the same gamer.
+        /// Sent reliable, since it goes only once, and in order so it cannot overtake packets
+        /// sent before it by the same gamer.
         /// </summary>
         public StageLoadedPacket()
-            : base(NetworkPacketType.StageLoaded, SendDataOptions.InOrder)
+            : base(NetworkPacketType.StageLoaded, SendDataOptions.ReliableInOrder)
         {            
         }
 
