@@ -80,11 +80,11 @@ namespace FiringRange2.Sections
         {
             // Pressing OK on a selector leaves the menu, the same as cancel.
             vibrationSelector.OnInteraction += OnCancel;
-            vibrationSelector.OnChange += new Selector.SelectorHandler(OnVibrationChange);
             vibrationSelector.addOption(0, LanguageManager.Texts["OFF"]);
             vibrationSelector.addOption(1, LanguageManager.Texts["ON"]);
             // Option 1 means on and 0 means off; Apply() reads it back the same way.
             vibrationSelector.CurrentOption = GameConfig.VibrationEnabled ? 1 : 0;
+            vibrationSelector.OnChange += new Selector.SelectorHandler(OnVibrationChange);
         }
 
         void FillP2P()

@@ -119,7 +119,7 @@ namespace FiringRange2.Logic.Mode.Arcade.Multiplayer
                     return false;
             }
 
-            return false;
+            return true;
         }
     }
 }
