@@ -27,6 +27,7 @@ namespace FiringRange2.Sections
     class MultiplayerLobbySection : GUISection
     {
         Lobby lobby;
+        FiringRange2.Logic.Mode.Arcade.Multiplayer.Multiplayer multiplayer;
 
         public MultiplayerLobbySection() :
             base(25, new Layout("Garage", LanguageManager.Texts["MULTIPLAYER_TITLE"], FiringRange2.Template.ExtendedGameTemplate.Template))
@@ -40,6 +41,7 @@ namespace FiringRange2.Sections
             ArcadePersistentGameData persistentData = GameManager.PersistentData as ArcadePersistentGameData;
             // When the session starts loading, the next section is set to section id 11.
             persistentData.Multiplayer.OnBeginLoad += new Action(OnGameStart);
+            multiplayer = persistentData.Multiplayer;
         
 
 
@@ -112,6 +114,13 @@ namespace FiringRange2.Sections
             // Presence is set on every frame while this section runs.
             Quasar.GameUtils.Player.Player.SetPresence(GamerPresenceMode.Customize);
             base.MainLoop();
+        }
+
+        public override void Dispose()
+        {
+            // The session outlives this screen, so its load handler is removed here.
+            multiplayer.OnBeginLoad -= new Action(OnGameStart);
+            base.Dispose();
         }
     }
 }
